@@ -1,0 +1,28 @@
+/*
+ * Car editing page that passes the name and consumption boxes of its car form to CarBase once each
+ * box loads.
+ */
+using System;
+using System.Windows;
+using CarTracking.ViewModel;
+using CarTracking.ViewModel.Car;
+
+namespace CarTracking.View.Car
+{
+	public partial class EditCarView : CarBase
+	{
+		public EditCarView()
+		{
+			InitializeComponent();
+
+			// NameLoaded also gives the name box the first selection.
+			car.name.Loaded += delegate { NameLoaded(car.name); };
+			car.consumption.Loaded += delegate { ConsumptionLoaded(car.consumption); };
+		}
+
+		protected override void SaveClick(object sender, EventArgs e)
+		{
+			base.SaveClick(sender, e);
+		}
+	}
+}
