@@ -1,5 +1,5 @@
 /*
- * Lists the three file formats: XML, GPX and KML.
+ * Lists the file formats: XML, GPX, KML and the database (Db).
  */
 namespace CarTracking.Common
 {
@@ -7,6 +7,7 @@ namespace CarTracking.Common
     {
         Xml,
         Gpx,
-        Kml
+        Kml,
+        Db
     }
 }

@@ -13,7 +13,7 @@ namespace CarTracking.Logs
     {
         public static LogType Type { get; set; }
 
-        public static void Write(Exception e)
+        public static void Write(this Exception e)
         {
         }
 

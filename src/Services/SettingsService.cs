@@ -19,10 +19,10 @@ namespace CarTracking.Services
 
         /// <summary>
         /// This is a readonly field rather than a constant because it is read from the device's
-        /// current region when the service is created: a metric region gives Km, and any other
-        /// region gives Mile.
+        /// current region when the service is created: a metric region gives Metric, and any other
+        /// region gives ImperialUs.
         /// </summary>
-        public readonly Unit UnitDefault = (RegionInfo.CurrentRegion.IsMetric) ? Unit.Km : Unit.Mile;
+        public readonly Unit UnitDefault = (RegionInfo.CurrentRegion.IsMetric) ? Unit.Metric : Unit.ImperialUs;
 
         /// <summary>
         /// The text "{id}" is part of the default string as stored; nothing in this class replaces

@@ -38,7 +38,7 @@ namespace CarTracking.ViewModel
 {
 	public class MainViewModel : ViewModelBaseEx
 	{
-		private Trip _activeTrip;
+		private Model.Trip _activeTrip;
 		private bool _commandsCanExecute;
 		private CurrentStats _monthStats;
 		private int _selectedPivotItem;
@@ -86,7 +86,7 @@ namespace CarTracking.ViewModel
 			RegisterMessenger();
 		}
 
-		public Trip ActiveTrip
+		public Model.Trip ActiveTrip
 		{
 			get { return _activeTrip; }
 			private set { Set(() => ActiveTrip, ref _activeTrip, value); }
@@ -110,12 +110,12 @@ namespace CarTracking.ViewModel
 			}
 		}
 
-		public RelayCommand<Trip> DeleteCommand { get; private set; }
+		public RelayCommand<Model.Trip> DeleteCommand { get; private set; }
 		public string DistanceUnit { get { return lengthConverter.GetUnitName(Settings.Unit); } }
 		public RelayCommand DownloadCommand { get; private set; }
-		public ObservableCollection<Trip> FavouriteTrips { get; private set; }
+		public ObservableCollection<Model.Trip> FavouriteTrips { get; private set; }
 		public RelayCommand GetStatsCommand { get; private set; }
-		public ObservableCollection<TripsGroup<Trip>> Groups { get; private set; }
+		public ObservableCollection<TripsGroup<Model.Trip>> Groups { get; private set; }
 		public RelayCommand LoadedCommand { get; private set; }
 
 		private CurrentStats MonthStats
@@ -153,7 +153,7 @@ namespace CarTracking.ViewModel
 			}
 		}
 
-		public Trip SelectedTrip { get; set; }
+		public Model.Trip SelectedTrip { get; set; }
 		public RelayCommand SettingsCommand { get; private set; }
 		public RelayCommand StatsCommand { get; private set; }
 
@@ -166,7 +166,7 @@ namespace CarTracking.ViewModel
 		public double TodayDistanceFormat { get { return lengthConverter.ConvertFromMetric(TodayStats.Distance, Settings.Unit); } }
 		public double TodayDistancePerc { get { return WeekStats.Distance > 0 ? 100 * TodayStats.Distance / WeekStats.Distance : 0; } }
 		public string TodayElapsedTime { get { return TimeHelper.Format(TodayStats.ElapsedTime); } }
-		public RelayCommand<Trip> TripTapCommand { get; private set; }
+		public RelayCommand<Model.Trip> TripTapCommand { get; private set; }
 
 		private CurrentStats WeekStats
 		{
@@ -178,12 +178,12 @@ namespace CarTracking.ViewModel
 		public double WeekDistancePerc { get { return MonthStats.Distance > 0 ? 100 * WeekStats.Distance / MonthStats.Distance : 0; } }
 		public string WeekElapsedTime { get { return TimeHelper.Format(WeekStats.ElapsedTime); } }
 
-		private void AddFavourite(Trip trip)
+		private void AddFavourite(Model.Trip trip)
 		{
 			FavouriteTrips.Add(trip);
 		}
 
-		private void AddLoadedTrip(Trip trip)
+		private void AddLoadedTrip(Model.Trip trip)
 		{
 			// The imported trip's car is swapped for the database car with the same name, so the
 			// trip refers to a car that already exists. If no such car exists, a "Reload"
@@ -202,7 +202,7 @@ namespace CarTracking.ViewModel
 			AddTripToGroup(trip);
 		}
 
-		private void AddTrip(Trip trip)
+		private void AddTrip(Model.Trip trip)
 		{
 			AddTripToGroup(trip);
 			SelectedTrip = trip;
@@ -213,7 +213,7 @@ namespace CarTracking.ViewModel
 		/// the top, and the trip goes to the top of its group. The trip is then written to the
 		/// database; a failure is only logged, so the trip still shows in the lists.
 		/// </summary>
-		private void AddTripToGroup(Trip trip)
+		private void AddTripToGroup(Model.Trip trip)
 		{
 			var group = GetGroup(trip);
 			if (group == null)
@@ -247,7 +247,7 @@ namespace CarTracking.ViewModel
 		/// it is empty. Waypoints are queued for deletion before the trip itself, and both are
 		/// submitted together.
 		/// </summary>
-		private void Delete(Trip trip)
+		private void Delete(Model.Trip trip)
 		{
 			var group = GetGroup(trip);
 			group.Remove(trip);
@@ -274,7 +274,7 @@ namespace CarTracking.ViewModel
 			}
 		}
 
-		private void Delete(Trip trip, bool goBack)
+		private void Delete(Model.Trip trip, bool goBack)
 		{
 			// goBack is true only for the Messenger "Remove" request. In that case, after
 			// deleting, navigation returns from the page that sent the request.
@@ -370,7 +370,7 @@ namespace CarTracking.ViewModel
 			ResetProgressBar();
 		}
 
-		private TripsGroup<Trip> GetGroup(Trip trip)
+		private TripsGroup<Model.Trip> GetGroup(Model.Trip trip)
 		{
 			// Returns the first group with the trip's year and month, or null if there is none.
 			return Groups.Where(t => t.Date.Year == trip.Created.Date.Year && t.Date.Month == trip.Created.Date.Month).FirstOrDefault();
@@ -612,7 +612,7 @@ namespace CarTracking.ViewModel
 			Messenger.Default.Register<PropertyChangedMessage<Units.Unit>>(this, msg => ChangeUnit());
 		}
 
-		private void RemoveFavourite(Trip trip)
+		private void RemoveFavourite(Model.Trip trip)
 		{
 			FavouriteTrips.Remove(trip);
 		}
@@ -630,7 +630,7 @@ namespace CarTracking.ViewModel
 			}
 		}
 
-		private void TripTap(Trip trip)
+		private void TripTap(Model.Trip trip)
 		{
 			// SelectedTrip is set before navigating so that the trip page can read it.
 			SelectedTrip = trip;

@@ -8,12 +8,9 @@
  */
 using CarTracking.Logs;
 using CarTracking.Model.Stats;
-using CarTracking.Ioc;
 using CarTracking.Resources;
 using CarTracking.Services;
-using CarTracking.Services.Loader;
 using CarTracking.Units;
-using CarTracking.View.Summary;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;

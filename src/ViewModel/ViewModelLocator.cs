@@ -15,7 +15,7 @@ using CarTracking.ViewModel.SkyDrive;
 using CarTracking.ViewModel.Trip;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace CarTracking.ViewModel
 {

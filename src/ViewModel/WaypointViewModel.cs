@@ -27,7 +27,7 @@ namespace CarTracking.ViewModel
 {
 	public class WaypointViewModel : ViewModelBaseEx
 	{
-		private Pin _pin;
+		private Model.Pin _pin;
 		private LengthConverter lengthConverter;
 
 		public WaypointViewModel(INavigationService navigationService, SettingsService settingsService)
@@ -75,13 +75,13 @@ namespace CarTracking.ViewModel
 
 		public RelayCommand NavigatedToCommand { get; set; }
 
-		public Pin Pin
+		public Model.Pin Pin
 		{
 			get { return _pin; }
 			private set { Set(() => Pin, ref _pin, value); }
 		}
 
-		public ObservableCollection<Pin> Pins { get; private set; }
+		public ObservableCollection<Model.Pin> Pins { get; private set; }
 
 		public RelayCommand PinTapCommand { get; private set; }
 

@@ -6,7 +6,6 @@
  */
 using CarTracking.Services;
 using GalaSoft.MvvmLight.Messaging;
-using CarTracking.Ioc;
 using GalaSoft.MvvmLight.Ioc;
 
 namespace CarTracking.ViewModel.Navigation

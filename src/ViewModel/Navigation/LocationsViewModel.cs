@@ -5,7 +5,6 @@
  * supply the places. Tapping a place sends that MapLocation through the Messenger and goes back.
  */
 using CarTracking.Services;
-using CarTracking.Services.Map;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

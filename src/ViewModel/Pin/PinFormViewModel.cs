@@ -13,7 +13,6 @@ using CarTracking.Extensions;
 using CarTracking.Model;
 using CarTracking.Resources;
 using CarTracking.Services;
-using CarTracking.View.Fragment;
 using GalaSoft.MvvmLight.Command;
 
 namespace CarTracking.ViewModel.Pin

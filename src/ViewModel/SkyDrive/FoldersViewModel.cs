@@ -26,6 +26,7 @@ namespace CarTracking.ViewModel.SkyDrive
     using System.Globalization;
     using System.Text.RegularExpressions;
     using System.Threading.Tasks;
+    using Object = CarTracking.Model.SkyDrive.Object;
 
     #endregion
 

@@ -80,7 +80,7 @@ namespace CarTracking.ViewModel.Trip
 		public CarTracking.Model.Trip Trip { get; protected set; }
 		public ObservableCollection<TripType> Types { get; private set; }
 
-		private void DeleteCar( Car car ) 
+		private void DeleteCar( Model.Car car ) 
 		{ 
 			// Clears the car only when the deleted one is the trip's car. Save then stays
 			// unavailable until another car is chosen.

@@ -11,7 +11,6 @@
  */
 #region Using Directives
 
-using CarTracking.Commands;
 using CarTracking.Common;
 using CarTracking.Extensions;
 using CarTracking.Logs;
@@ -681,7 +680,7 @@ namespace CarTracking.ViewModel.Trip
             }
         }
 
-        private void AddPin(Model.Trip trip, Waypoint waypoint, Pin pin)
+        private void AddPin(Model.Trip trip, Waypoint waypoint, Model.Pin pin)
         {
             // The waypoint is added to both the view's Pins and the trip's Pins so showing and
             // saving stay consistent.
@@ -811,7 +810,7 @@ namespace CarTracking.ViewModel.Trip
             ResetProgressBar();
         }
 
-        private void ChangePin(Pin pin)
+        private void ChangePin(Model.Pin pin)
         {
             // Receives the pin chosen on the waypoint page opened by WaypointHold. Going from Id 1
             // to another Id adds the waypoint to both pin lists, choosing Id 1 removes it from
@@ -1462,7 +1461,7 @@ namespace CarTracking.ViewModel.Trip
         /// Shows the trip's navigation route and its turn list, querying the route first if none is
         /// cached on the navigation object.
         /// </summary>
-        private async void InitNavigation(Navigation navigation)
+        private async void InitNavigation(Model.Navigation navigation)
         {
             SetProgressBar();
 
@@ -1888,7 +1887,7 @@ namespace CarTracking.ViewModel.Trip
         /// Gets one fresh fix, turns it into a waypoint of the given trip, optionally pins it,
         /// shows it and queues it for storage.
         /// </summary>
-        private async Task SaveCurrentLocationAsync(Model.Trip trip, Pin pin = null)
+        private async Task SaveCurrentLocationAsync(Model.Trip trip, Model.Pin pin = null)
         {
             try
             {

@@ -1,0 +1,10 @@
+// Stand-in for Microsoft.Live.LiveConnectSessionStatus (Live SDK for Windows Phone): whether the
+// sign-in left a usable session.
+namespace Microsoft.Live
+{
+    public enum LiveConnectSessionStatus
+    {
+        NotConnected,
+        Connected
+    }
+}
