@@ -6,7 +6,6 @@
 namespace CarTracking.Units
 {
     using System;
-    using System.Windows.Resources;
     using CarTracking.Resources;
 
     public class LengthConverter : IUnitConverter<LengthUnit>

@@ -5,7 +5,6 @@
 namespace CarTracking.Units
 {
     using System;
-    using System.Windows.Resources;
     using CarTracking.Resources;
 
     public class SpeedConverter : IUnitConverter<SpeedUnit>

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Live.LiveOperationProgress (Live SDK for Windows Phone): how far an upload
-// or download has got, reported through the IProgress the caller passes.
+// or download has got, reported through the IProgress the caller passes. The stand-in drive always
+// knows the full length, so TotalBytes is never unknown.
 namespace Microsoft.Live
 {
     public class LiveOperationProgress
@@ -12,18 +13,6 @@ namespace Microsoft.Live
 
         public long BytesTransferred { get; private set; }
 
-        /// <summary>The full length, or -1 when the source stream cannot tell it.</summary>
         public long TotalBytes { get; private set; }
-
-        /// <summary>0 to 100; 100 once done even when TotalBytes is unknown.</summary>
-        public double ProgressPercentage
-        {
-            get
-            {
-                if (TotalBytes > 0)
-                    return 100.0 * BytesTransferred / TotalBytes;
-                return 0.0;
-            }
-        }
     }
 }

@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using CarTracking.Model;
+using CarTracking.Services;
+using CarTracking.ViewModel;
+using Xunit;
+
+namespace CarTracking.Tests
+{
+    public class StartTests : PhoneTests
+    {
+        [Fact]
+        public void FirstLaunchAsksForConsentOnce()
+        {
+            Launch(false);
+            Assert.Equal("/View/PrivacyPolicyView.xaml", Phone.Page);
+            Do("do OkCommand");
+            Assert.Equal("/MainPage.xaml", Phone.Page);
+            Assert.False(Phone.App.RootFrame.CanGoBack);
+            Restart();
+            Assert.Equal("/MainPage.xaml", Phone.Page);
+        }
+
+        [Fact]
+        public void MainPageGroupsTripsAndOpensPages()
+        {
+            using (var db = new DatabaseService())
+            {
+                var car = new Car("Golf", 6.5);
+                var now = DateTime.Now;
+                db.Trips.InsertAllOnSubmit(new[]
+                {
+                    new Trip { Title = "Today", Car = car, Created = now, Favourite = true },
+                    new Trip { Title = "Earlier", Car = car, Created = now.AddSeconds(-1) },
+                    new Trip { Title = "Old", Car = car, Created = now.AddMonths(-2) },
+                });
+                db.SubmitChanges();
+            }
+            Launch();
+            var main = Vm<MainViewModel>();
+            Assert.Equal(new[] { 2, 1 }, main.Groups.Select(g => g.Count));
+            Assert.Equal("Today", main.Groups[0][0].Title);
+            Assert.Equal("Today", Assert.Single(main.FavouriteTrips).Title);
+            foreach (var (command, page) in new[] { ("SettingsCommand", "/View/SettingsView.xaml"), ("StatsCommand", "/View/StatsView.xaml"), ("NewTripCommand", "/View/Trip/NewTripView.xaml") })
+            {
+                Do("do " + command);
+                Assert.Equal(page, Phone.Page);
+                Do("back");
+            }
+            Do("do TripTapCommand Groups[1][0]");
+            Assert.Equal("/View/Trip/TripView.xaml", Phone.Page);
+            Assert.Equal("Old", main.SelectedTrip.Title);
+        }
+    }
+}
