@@ -218,7 +218,7 @@ namespace CarTracking.ViewModel
 			var group = GetGroup(trip);
 			if (group == null)
 			{
-				group = new TripsGroup<Trip>(new DateTime(trip.Created.Date.Year, trip.Created.Date.Month, 1));
+				group = new TripsGroup<Model.Trip>(new DateTime(trip.Created.Date.Year, trip.Created.Date.Month, 1));
 				Groups.Insert(0, group);
 			}
 			group.Insert(0, trip);
@@ -278,7 +278,7 @@ namespace CarTracking.ViewModel
 		{
 			// goBack is true only for the Messenger "Remove" request. In that case, after
 			// deleting, navigation returns from the page that sent the request.
-			Action<Trip> action = (t) =>
+			Action<Model.Trip> action = (t) =>
 			{
 				Delete(t);
 				if (goBack)
@@ -455,12 +455,12 @@ namespace CarTracking.ViewModel
 			// StatsCommand is the only navigation command here that ignores the CommandsCanExecute
 			// gate.
 			NewTripCommand = new RelayCommand(() => navigation.NavigateTo("/View/Trip/NewTripView.xaml", false), () => CommandsCanExecute);
-			TripTapCommand = new RelayCommand<Trip>(TripTap, t => CommandsCanExecute);
+			TripTapCommand = new RelayCommand<Model.Trip>(TripTap, t => CommandsCanExecute);
 
 			DownloadCommand = new RelayCommand(Download, () => CommandsCanExecute);
 			SettingsCommand = new RelayCommand(() => navigation.NavigateTo("/View/SettingsView.xaml", false), () => CommandsCanExecute);
 
-			DeleteCommand = new RelayCommand<Trip>(trip => Delete(trip, false), t => CommandsCanExecute);
+			DeleteCommand = new RelayCommand<Model.Trip>(trip => Delete(trip, false), t => CommandsCanExecute);
 
 			GetStatsCommand = new RelayCommand(GetStats, () => CommandsCanExecute);
 			StatsCommand = new RelayCommand(() => navigation.NavigateTo("/View/StatsView.xaml", false));
@@ -472,7 +472,7 @@ namespace CarTracking.ViewModel
 			try
 			{
 				var list = await db.GetFavouriteTripsAsync();
-				FavouriteTrips = new ObservableCollection<Trip>(list);
+				FavouriteTrips = new ObservableCollection<Model.Trip>(list);
 			}
 			catch (Exception e)
 			{
@@ -494,7 +494,7 @@ namespace CarTracking.ViewModel
 			try
 			{
 				var list = await db.GetTripsAsync();
-				Groups = new ObservableCollection<TripsGroup<Trip>>(list);
+				Groups = new ObservableCollection<TripsGroup<Model.Trip>>(list);
 			}
 			catch (Exception e)
 			{
@@ -565,7 +565,7 @@ namespace CarTracking.ViewModel
 		{
 			// Trip notifications from other views. Any notification text not listed below is
 			// ignored.
-			Messenger.Default.Register<NotificationMessage<Trip>>(this, msg =>
+			Messenger.Default.Register<NotificationMessage<Model.Trip>>(this, msg =>
 			{
 				switch (msg.Notification)
 				{

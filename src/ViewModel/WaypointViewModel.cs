@@ -108,7 +108,7 @@ namespace CarTracking.ViewModel
 			// 19.
 			if (Settings.MapLink == MapLink.Nokia)
 			{
-				format = "http://here.com/map={0},{1},16/title=" + HttpUtility.UrlEncode(AppResources.Location);
+				format = "http://here.com/map={0},{1},16/title=" + System.Net.HttpUtility.UrlEncode(AppResources.Location);
 			}
 			else
 			{
@@ -178,7 +178,7 @@ namespace CarTracking.ViewModel
 
 		private void RegisterMessenger()
 		{
-			Messenger.Default.Register<Pin>(this, "Update", pin =>
+			Messenger.Default.Register<Model.Pin>(this, "Update", pin =>
 			{
 				Pin = pin;
 			});

@@ -30,10 +30,10 @@ namespace CarTracking.Phone
     public class Phone
     {
         private const string Help = "commands: go URL, back, set PROPERTY VALUE, show [PROPERTY], do COMMAND [ARG], gps LAT LON [SPEED], answer ok|cancel, signin, signout, background, activate, exit";
-        private readonly Dictionary<JournalEntry, Page> pages = new Dictionary<JournalEntry, Page>();
+        private readonly Dictionary<JournalEntry, Shown> pages = new Dictionary<JournalEntry, Shown>();
         private readonly Dictionary<object, Ellipse> ellipses = new Dictionary<object, Ellipse>();
         private CancellationTokenSource stop;
-        private Page current;
+        private Shown current;
 
         public Phone()
         {
@@ -165,7 +165,7 @@ namespace CarTracking.Phone
             if (current != null) Leave(current);
             var entry = App.RootFrame.Current;
             if (!pages.TryGetValue(entry, out current))
-                pages[entry] = current = new Page { Uri = e.Uri, ViewModel = FindViewModel(e.Uri) };
+                pages[entry] = current = new Shown { Uri = e.Uri, ViewModel = FindViewModel(e.Uri) };
             Console.WriteLine("page: " + e.Uri.OriginalString);
             var query = e.Uri.OriginalString.Split('?');
             if (query.Length > 1)
@@ -186,7 +186,7 @@ namespace CarTracking.Phone
             Exec(vm, "LoadedCommand");
         }
 
-        private void Leave(Page page)
+        private void Leave(Shown page)
         {
             if (page.ViewModel != null) Exec(page.ViewModel, "NavigatedFromCommand");
             Messenger.Default.Unregister(page);
@@ -194,7 +194,7 @@ namespace CarTracking.Phone
 
         private void OnRemoved(JournalEntry entry)
         {
-            Page page;
+            Shown page;
             if (pages.TryGetValue(entry, out page) && pages.Remove(entry) && page.ViewModel != null)
                 Exec(page.ViewModel, "RemovedFromJournalCommand");
         }
@@ -315,7 +315,7 @@ namespace CarTracking.Phone
             return System.Convert.ChangeType(text, type, CultureInfo.CurrentCulture);
         }
 
-        private class Page
+        private class Shown
         {
             public Uri Uri;
             public object ViewModel;

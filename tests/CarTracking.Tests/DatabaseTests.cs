@@ -11,16 +11,16 @@ namespace CarTracking.Tests
         [Fact]
         public void TripWithCarAndWaypointsSurvivesNewContext()
         {
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 var trip = new Trip { Title = "Commute", Car = new Car("Golf", 6.5), Created = DateTime.Now };
                 db.Trips.InsertOnSubmit(trip);
                 db.SubmitChanges();
                 db.Waypoints.InsertAllOnSubmit(new[] { new Waypoint(50, 14) { Trip = trip, Pin = db.StartPin }, new Waypoint(50.1, 14.1) { Trip = trip, Pin = db.FinishPin } });
                 db.SubmitChanges();
             }
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 var trip = db.Trips.Single();
                 Assert.Equal("Golf", trip.Car.Name);
                 var waypoints = db.GetWaypointsAsync(trip.Id).Result;
@@ -34,8 +34,8 @@ namespace CarTracking.Tests
         public void CarAndPinInUseAnswerFromStoredRows()
         {
             int used, free, pin;
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 var car = new Car("Golf", 6.5);
                 var other = new Car("Polo", 5);
                 db.Cars.InsertAllOnSubmit(new[] { car, other });
@@ -46,8 +46,8 @@ namespace CarTracking.Tests
                 db.SubmitChanges();
                 used = car.Id; free = other.Id; pin = db.StartPin.Id;
             }
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 Assert.True(db.IsCarUsed(used));
                 Assert.False(db.IsCarUsed(free));
                 Assert.True(db.IsPinUsing(pin));
@@ -58,15 +58,15 @@ namespace CarTracking.Tests
         [Fact]
         public void PinTitleUsedTwiceIsRefused()
         {
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 db.Pins.InsertOnSubmit(new Pin("Fuel"));
                 db.SubmitChanges();
                 db.Pins.InsertOnSubmit(new Pin("Fuel"));
                 Assert.ThrowsAny<Exception>(() => db.SubmitChanges());
             }
-            using (var db = new DatabaseService())
-                Assert.Single(db.Pins.Where(p => p.Title == "Fuel"));
+            var check = new DatabaseService();
+            Assert.Single(check.Pins.Where(p => p.Title == "Fuel"));
         }
     }
 }

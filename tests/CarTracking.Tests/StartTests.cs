@@ -16,7 +16,7 @@ namespace CarTracking.Tests
             Assert.Equal("/View/PrivacyPolicyView.xaml", Phone.Page);
             Do("do OkCommand");
             Assert.Equal("/MainPage.xaml", Phone.Page);
-            Assert.False(Phone.App.RootFrame.CanGoBack);
+            Assert.False(App.RootFrame.CanGoBack);
             Restart();
             Assert.Equal("/MainPage.xaml", Phone.Page);
         }
@@ -24,8 +24,8 @@ namespace CarTracking.Tests
         [Fact]
         public void MainPageGroupsTripsAndOpensPages()
         {
-            using (var db = new DatabaseService())
             {
+                var db = new DatabaseService();
                 var car = new Car("Golf", 6.5);
                 var now = DateTime.Now;
                 db.Trips.InsertAllOnSubmit(new[]

@@ -129,7 +129,7 @@ namespace CarTracking.ViewModel.SkyDrive
             {
                 // Files can be tapped only when the request is Open; for any other procedure the
                 // list shows files but only a folder can be chosen.
-                return this.procedure == Procedure.Open;
+                return this.procedure == Procedure.Load;
             }
         }
 
@@ -295,11 +295,11 @@ namespace CarTracking.ViewModel.SkyDrive
             // Requires FileFormat to have a value, since Value throws on null.
             switch (this.FileFormat.Value)
             {
-                case FileFormat.Xml:
+                case Common.FileFormat.Xml:
                     return "xml";
-                case FileFormat.Gpx:
+                case Common.FileFormat.Gpx:
                     return "gpx";
-                case FileFormat.Kml:
+                case Common.FileFormat.Kml:
                     return "kml";
                 default:
                     return "gpx|kml";

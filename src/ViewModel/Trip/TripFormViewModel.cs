@@ -139,7 +139,7 @@ namespace CarTracking.ViewModel.Trip
 			// These tokens must match the ones used by the car, route and icon selection pages
 			// when they send.
 			Messenger.Default.Register<CarTracking.Model.Navigation>( this, "Navigation", SetNavigation );
-			Messenger.Default.Register<Car>( this, "SelectedCar", car => Trip.Car = car );
+			Messenger.Default.Register<Model.Car>( this, "SelectedCar", car => Trip.Car = car );
 			Messenger.Default.Register<Icon>( this, "SelectedIcon", icon => Trip.Icon = icon );
 			Messenger.Default.Register<PropertyChangedMessage<Unit>>( this, msg =>
 			{
@@ -147,7 +147,7 @@ namespace CarTracking.ViewModel.Trip
 				// setter clamps it to 1..100 in that unit and writes it back to Trip, rounded.
 				FuelPrice = fuelPriceConverter.ConvertFromMetric( Trip.FuelPrice, msg.NewValue );
 			} );
-			Messenger.Default.Register<NotificationMessage<Car>>( this, msg =>
+			Messenger.Default.Register<NotificationMessage<Model.Car>>( this, msg =>
 			{
 				if( msg.Notification == "Delete" )
 					DeleteCar( msg.Content );
@@ -192,10 +192,10 @@ namespace CarTracking.ViewModel.Trip
 			// Unregister<T>(this) removes every registration of this recipient for that message
 			// type, whatever its token.
 			Messenger.Default.Unregister<CarTracking.Model.Navigation>( this );
-			Messenger.Default.Unregister<Car>( this );
+			Messenger.Default.Unregister<Model.Car>( this );
 			Messenger.Default.Unregister<Icon>( this );
 			Messenger.Default.Unregister<PropertyChangedMessage<Unit>>( this );
-			Messenger.Default.Unregister<NotificationMessage<Car>>( this );
+			Messenger.Default.Unregister<NotificationMessage<Model.Car>>( this );
 			Messenger.Default.Unregister<NotificationMessage<CarTracking.Model.Navigation>>( this );
 		}
 	}

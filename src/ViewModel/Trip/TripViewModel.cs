@@ -634,7 +634,7 @@ namespace CarTracking.ViewModel.Trip
                         // A title with a stored pin takes that pin; a title without one keeps the
                         // pin object read from the file and asks for a pin reload. In both cases
                         // the waypoint joins trip.Pins, which must already be loaded.
-                        Pin pin = db.GetPinAsync(waypoint.Pin.Title);
+                        Model.Pin pin = db.GetPinAsync(waypoint.Pin.Title);
 
                         if (pin != null)
                         {
@@ -1480,7 +1480,7 @@ namespace CarTracking.ViewModel.Trip
 
                     // Held in a local so the route is stored on the navigation object that started
                     // the query, even if Trip changes during the await.
-                    Navigation nav = Trip.Navigation;
+                    Model.Navigation nav = Trip.Navigation;
 
                     Route route = await routeQuery.GetRouteAsync();
 
@@ -1728,7 +1728,7 @@ namespace CarTracking.ViewModel.Trip
             Messenger.Default.Register<Waypoint>(this, "Delete", DeleteWaypoint);
             // Registered without a token, so every Pin sent on the default channel is applied to
             // SelectedWaypoint.
-            Messenger.Default.Register<Pin>(this, ChangePin);
+            Messenger.Default.Register<Model.Pin>(this, ChangePin);
             Messenger.Default.Register<NotificationMessage<Model.SkyDrive.File>>(this,
                 f =>
                 {
@@ -1772,7 +1772,7 @@ namespace CarTracking.ViewModel.Trip
                 }
 
             });
-            Messenger.Default.Register<NotificationMessage<Car>>(this, msg =>
+            Messenger.Default.Register<NotificationMessage<Model.Car>>(this, msg =>
             {
                 // An edited car name matters only while a trip records, because only then does the
                 // tile show it.
@@ -2001,7 +2001,7 @@ namespace CarTracking.ViewModel.Trip
                 return;
             }
 
-            Pin startPin = null;
+            Model.Pin startPin = null;
 
             RunningTrip = Trip;
             RunningTrip.IsRunning = true;
