@@ -35,12 +35,23 @@ namespace CarTracking.Tests
                     new Trip { Title = "Old", Car = car, Created = now.AddMonths(-2) },
                 });
                 db.SubmitChanges();
+                var today = db.Trips.First(t => t.Title == "Today");
+                db.Waypoints.InsertAllOnSubmit(new[]
+                {
+                    new Waypoint(50, 14) { Trip = today, Pin = db.StartPin, AbsoluteTime = now.ToUniversalTime(), Distance = 1000 },
+                    new Waypoint(50.1, 14) { Trip = today, Pin = db.FinishPin, AbsoluteTime = now.ToUniversalTime(), Distance = 12000, ElapsedSeconds = 600 },
+                });
+                db.SubmitChanges();
             }
             Launch();
             var main = Vm<MainViewModel>();
             Assert.Equal(new[] { 2, 1 }, main.Groups.Select(g => g.Count));
             Assert.Equal("Today", main.Groups[0][0].Title);
             Assert.Equal("Today", Assert.Single(main.FavouriteTrips).Title);
+            Do("set Settings.Unit Metric", "set SelectedPivotItem 2");
+            Assert.Equal(11, main.TodayDistanceFormat);
+            Assert.Equal(11, main.MonthDistanceFormat);
+            Assert.Equal(100, main.TodayDistancePerc);
             foreach (var (command, page) in new[] { ("SettingsCommand", "/View/SettingsView.xaml"), ("StatsCommand", "/View/StatsView.xaml"), ("NewTripCommand", "/View/Trip/NewTripView.xaml") })
             {
                 Do("do " + command);
