@@ -10,9 +10,21 @@ namespace System.IO.IsolatedStorage
     {
         private const string FileName = "__ApplicationSettings.xml";
         private static IsolatedStorageSettings applicationSettings;
+        private static object owner;   // the running App: each launch reads the file anew, as a new process would
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public static IsolatedStorageSettings ApplicationSettings => applicationSettings ?? (applicationSettings = Load());
+        public static IsolatedStorageSettings ApplicationSettings
+        {
+            get
+            {
+                if (applicationSettings == null || owner != Windows.Application.Current)
+                {
+                    applicationSettings = Load();
+                    owner = Windows.Application.Current;
+                }
+                return applicationSettings;
+            }
+        }
 
         public object this[string key]
         {
