@@ -183,7 +183,7 @@ namespace CarTracking.Phone
                 Messenger.Default.Register<MapCenter>(page, "MapCenter", m =>
                     Console.WriteLine("  map: centre " + Describe(m.coordinate) + ", zoom " + m.zoom + ", heading " + m.course));
             }
-            Exec(vm, "LoadedCommand");
+            UiLoop.Current.Post(_ => Exec(vm, "LoadedCommand"), null);   // Loaded comes after the navigation, as the layout pass that raises it
         }
 
         private void Leave(Shown page)
