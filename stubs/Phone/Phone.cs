@@ -181,7 +181,12 @@ namespace CarTracking.Phone
                 Messenger.Default.Register<GalaSoft.MvvmLight.Messaging.NotificationMessage<MapRoute>>(page, vm is TripViewModel ? null : "MapRoute", m =>
                     Console.WriteLine("  map: " + m.Notification + " route of " + m.Content.Route.LengthInMeters + " m"));
                 Messenger.Default.Register<MapCenter>(page, "MapCenter", m =>
-                    Console.WriteLine("  map: centre " + Describe(m.coordinate) + ", zoom " + m.zoom + ", heading " + m.course));
+                {
+                    Console.WriteLine("  map: centre " + Describe(m.coordinate) + ", zoom " + m.zoom + ", heading " + m.course);
+                    // The map's two-way bindings hand the new view back to the view model.
+                    vm.GetType().GetProperty("ZoomLevel")?.SetValue(vm, m.zoom);
+                    vm.GetType().GetProperty("Heading")?.SetValue(vm, m.course);
+                });
             }
             UiLoop.Current.Post(_ => Exec(vm, "LoadedCommand"), null);   // Loaded comes after the navigation, as the layout pass that raises it
         }

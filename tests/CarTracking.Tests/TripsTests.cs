@@ -1,6 +1,7 @@
 using System.Linq;
 using CarTracking.Services;
 using CarTracking.ViewModel;
+using CarTracking.ViewModel.Trip;
 using Xunit;
 
 namespace CarTracking.Tests
@@ -22,16 +23,19 @@ namespace CarTracking.Tests
             Assert.Equal("Morning drive", new DatabaseService().Trips.Single().Title);
         }
 
+        private const string Record = "gps 50 14 10|do StartCommand|gps 50.01 14 10|gps 50.02 14.01 10|do StopCommand";
+
         [Fact]
         public void RecordedTripKeepsItsWaypointsAfterRestart()
         {
             Launch();
             Do(NewTrip.Split('|'));
-            Do("do StartCommand", "gps 50 14 10", "gps 50.01 14 10", "do StopCommand", "back");
+            Do(Record.Split('|'));
+            Do("back");
             Assert.Contains("tile: Car Trip Logger | Morning drive | Golf", Output.ToString());
             Restart();
             var trip = Assert.Single(Vm<MainViewModel>().Groups.Single());
-            Assert.InRange(trip.Distance, 1100, 1125);
+            Assert.InRange(trip.Distance, 2420, 2440);
             Assert.False(trip.IsRunning);
             Assert.True(new DatabaseService().GetWaypointsAsync(trip.Id).Result.Count >= 2);
         }
@@ -51,6 +55,39 @@ namespace CarTracking.Tests
             Do("do DeleteCommand Groups[0][0]", "answer ok");
             Assert.Empty(main.Groups);
             Assert.Empty(new DatabaseService().Trips);
+        }
+    
+        [Fact]
+        public void TripPageDrawsAndMovesTheMap()
+        {
+            Launch();
+            Do(NewTrip.Split('|'));
+            Do(Record.Split('|'));
+            var page = Vm<TripViewModel>();
+            Do("do ZoomInCommand", "do PitchDownCommand", "do HeadingLeftCommand", "do MapFullScreenCommand", "do DrawRoutesCommand", "do CalculateRoutesCommand");
+            Assert.Equal(15.15, page.ZoomLevel, 3);
+            Assert.True(page.Pitch > 0 && page.IsFullscreen);
+            Assert.Equal(34.72, page.Heading, 2);
+            Assert.Contains("map: Add route of 2434 m", Output.ToString());
+            Assert.InRange(page.Trip.Distance, 2430, 2440);
+        }
+
+        [Fact]
+        public void WaypointPageSetsPinSendsAndDeletes()
+        {
+            Launch();
+            Do(NewTrip.Split('|'));
+            Do(Record.Split('|'));
+            var page = Vm<TripViewModel>();
+            Do("do WaypointHoldCommand Waypoints[1]", "do EmailTapCommand", "do PinTapCommand", "do PinTapCommand Pins[1]", "do SaveCommand");
+            Assert.Contains("http://here.com/map=50.01,14,16", Output.ToString());
+            Assert.Equal("Start", page.Waypoints[1].Pin.Title);
+            Do("do WaypointHoldCommand Waypoints[0]", "do DeleteCommand", "answer ok");
+            Assert.Equal(3, page.Waypoints.Count);
+            Do("do DeleteWaypointsCommand Waypoints");
+            Assert.Empty(page.Waypoints);
+            Restart();
+            Assert.Empty(new DatabaseService().Waypoints);
         }
     }
 }

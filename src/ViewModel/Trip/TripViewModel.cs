@@ -1435,6 +1435,9 @@ namespace CarTracking.ViewModel.Trip
 
             PinTapCommand = new RelayCommand<Waypoint>(PinTap, w => CommandsCanExecute);
 
+            DeleteWaypointCommand = new RelayCommand<Waypoint>(DeleteWaypoint, w => CommandsCanExecute);
+            DeleteWaypointsCommand = new RelayCommand<IList>(list => list.Cast<Waypoint>().ToList().ForEach(DeleteWaypoint), list => CommandsCanExecute);
+
             WaypointHoldCommand = new RelayCommand<Waypoint>(WaypointHold, w => CommandsCanExecute);
             WaypointTapCommand = new RelayCommand<Ellipse>(WaypointTap, w => CommandsCanExecute);
 
