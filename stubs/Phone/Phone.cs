@@ -10,10 +10,12 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Device.Location;
+using CarTracking.Extensions;
 using CarTracking.Maps;
 using CarTracking.ViewModel;
 using CarTracking.ViewModel.Navigation;
@@ -312,6 +314,8 @@ namespace CarTracking.Phone
             if (type == typeof(string) || type == typeof(object)) return text;
             if (text == "") return null;
             if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(KeyValuePair<AccentColor, SolidColorBrush>))   // the colour picker's list
+                return AccentColorsExtensions.Colors.First(c => c.Key.ToString().Equals(text, StringComparison.OrdinalIgnoreCase));
             if (type == typeof(GeoCoordinate))
             {
                 var n = text.Split(',').Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();

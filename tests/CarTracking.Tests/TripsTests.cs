@@ -8,7 +8,7 @@ namespace CarTracking.Tests
 {
     public class TripsTests : PhoneTests
     {
-        private const string NewTrip = "do NewTripCommand|do CarTapCommand|do NewCommand|set Car.Name Golf|set Consumption 30|do SaveCommand|do CarTapCommand Cars[0]|set Trip.Title Morning drive|set FuelPrice 4|do SaveCommand";
+        internal const string NewTrip = "do NewTripCommand|do CarTapCommand|do NewCommand|set Car.Name Golf|set Consumption 30|do SaveCommand|do CarTapCommand Cars[0]|set Trip.Title Morning drive|set FuelPrice 4|do SaveCommand";
 
         [Fact]
         public void NewTripWithNewCarIsSavedAndListed()
@@ -23,7 +23,7 @@ namespace CarTracking.Tests
             Assert.Equal("Morning drive", new DatabaseService().Trips.Single().Title);
         }
 
-        private const string Record = "gps 50 14 10|do StartCommand|gps 50.01 14 10|gps 50.02 14.01 10|do StopCommand";
+        internal const string Record = "gps 50 14 10|do StartCommand|gps 50.01 14 10|gps 50.02 14.01 10|do StopCommand";
 
         [Fact]
         public void RecordedTripKeepsItsWaypointsAfterRestart()

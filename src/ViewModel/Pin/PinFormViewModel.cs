@@ -67,7 +67,7 @@ namespace CarTracking.ViewModel.Pin
 
 		protected void InitPin()
 		{
-			Pin = new CarTracking.Model.Pin();
+			Pin = new CarTracking.Model.Pin { Color = AccentColor.Black };
 			Pin.PropertyChanged += PinPropertyChanged;
 			// A new pin starts as Black. First throws if Colors has no Black entry.
 			Color = AccentColorsExtensions.Colors.Where( c => c.Key == AccentColor.Black ).First();

@@ -84,9 +84,8 @@ namespace CarTracking.ViewModel.Pin
 
 			try
 			{
-				// DeleteOnSubmit only queues the delete. It reaches the database at the next
-				// SubmitChanges on db, such as the one in Add.
 				db.Pins.DeleteOnSubmit( pin );
+				db.SubmitChanges( System.Data.Linq.ConflictMode.ContinueOnConflict );
 			}
 			catch( System.Exception e )
 			{
@@ -171,9 +170,10 @@ namespace CarTracking.ViewModel.Pin
 				return;
 			}
 
-			// EditedPin is changed in place, and no SubmitChanges is issued here.
+			// EditedPin is changed in place and written at once.
 			EditedPin.Title = pin.Title;
 			EditedPin.Color = pin.Color;
+			db.SubmitChanges( System.Data.Linq.ConflictMode.ContinueOnConflict );
 		}
 	}
 }
