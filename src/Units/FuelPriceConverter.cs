@@ -25,9 +25,9 @@ namespace CarTracking.Units
 
         public double Convert(double value, VolumeUnit from, VolumeUnit to)
         {
-            // Scales the value by the factor VolumeConverter gives for converting one unit of
-            // 'from' into 'to'.
-            return value * volume.Convert(1, from, to);
+            // A price per unit goes the other way to the volume: dividing by the number of 'to'
+            // units in one 'from' unit.
+            return value / volume.Convert(1, from, to);
         }
 
         public double ConvertFromMetric(double value, Unit to)

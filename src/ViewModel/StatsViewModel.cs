@@ -31,6 +31,7 @@ namespace CarTracking.ViewModel
         private int _selectedIndex;
         private YearStats _year;
         private CarConsumption carConsumption;
+        private FuelPriceConverter fuelPriceConverter;
         private LengthConverter lengthConverter;
         #endregion
 
@@ -216,7 +217,7 @@ namespace CarTracking.ViewModel
                 {
                     fp = carConsumption.Calculate(stats[i].Distance, stats[i].CarConsumption, Settings.Unit);
                     fu += fp;
-                    pr += fp * stats[i].FuelPrice;
+                    pr += fp * fuelPriceConverter.ConvertFromMetric(stats[i].FuelPrice, Settings.Unit);
                 }
             }
 
@@ -284,6 +285,7 @@ namespace CarTracking.ViewModel
         private void Init()
         {
             carConsumption = new CarConsumption();
+            fuelPriceConverter = new FuelPriceConverter();
             lengthConverter = new LengthConverter();
             Years = new Dictionary<int, YearStats>();
             // Years must exist before this line, since the Date setter starts Refresh; that

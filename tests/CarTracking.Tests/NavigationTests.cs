@@ -1,0 +1,38 @@
+using System.Linq;
+using CarTracking.Services;
+using CarTracking.ViewModel.Navigation;
+using CarTracking.ViewModel.Trip;
+using Xunit;
+
+namespace CarTracking.Tests
+{
+    public class NavigationTests : PhoneTests
+    {
+        [Fact]
+        public void PlannedRouteIsFoundCalculatedSavedAndPickedForATrip()
+        {
+            Launch();
+            Do("go /View/Navigation/NavigationView.xaml", "do NewCommand", "set From Atlantis", "do SearchFromCommand Atlantis", "answer ok",
+                "set From Prague", "do SearchFromCommand Prague", "set To Br", "do SearchToCommand Br", "do LocationTapCommand Locations[1]",
+                "do MapHoldCommand 49.5,15.5", "do MapHoldCommand 49.7,15.9", "do WaypointTapCommand Waypoints[2]", "do RemoveWaypointsCommand",
+                "do SwitchCommand", "do CalculateRouteCommand");
+            Assert.Contains("[Atlantis] The location was not found.", Output.ToString());
+            var form = Vm<NewNavigationViewModel>();
+            Assert.Equal("Brno - Prague", form.From + " - " + form.To);
+            Assert.Equal(3, form.Waypoints.Count);
+            Assert.Equal("Arrive at Prague", form.Directions.Last().InstructionText);
+            Do("do SaveCommand", "do EditCommand Navigation[0]", "gps 50.1 14.5", "do MeLocationCommand", "do CalculateRouteCommand", "do SaveCommand");
+            Assert.Equal("Prague - Prague", Assert.Single(Vm<NavigationViewModel>().Navigation).Title);
+            Do("back");
+            Do(TripsTests.NewTrip.Split('|'));
+            Do("do EditCommand", "do NavigationTapCommand", "do NavigationTapCommand Navigation[0]", "do IconTapCommand", "do SelectIconCommand Icons[2]",
+                "set Trip.Title Evening drive", "do SaveCommand");
+            Assert.Equal("Prague - Prague", Vm<TripViewModel>().Trip.Navigation.Title);
+            Restart();
+            var trip = new DatabaseService().Trips.Single();
+            Assert.Equal("Evening drive|Home", trip.Title + "|" + trip.Icon);
+            Do("go /View/Navigation/NavigationView.xaml", "do DeleteCommand Navigation[0]", "answer ok");
+            Assert.Empty(new DatabaseService().Navigation);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using CarTracking.Maps;
+using CarTracking.Units;
+using CarTracking.ViewModel;
+using CarTracking.ViewModel.Trip;
+using Xunit;
+
+namespace CarTracking.Tests
+{
+    public class SettingsStatsTests : PhoneTests
+    {
+        [Fact]
+        public void SettingsAreKeptAndFiguresFollowTheUnit()
+        {
+            Launch();
+            Do(TripsTests.NewTrip.Split('|'));
+            Do(TripsTests.Record.Split('|'));
+            Do("back", "go /View/SettingsView.xaml", "set UnitsOption Metric", "set ColorMode True", "set LockScreen True",
+                "set GpsFileName  route ", "set Settings.MapLink Nokia", "set Settings.MapAutoHeading False");
+            Restart();
+            Do("go /View/SettingsView.xaml");
+            var settings = Vm<SettingsViewModel>();
+            Assert.Equal(Unit.Metric, settings.UnitsOption);
+            Assert.True(settings.ColorMode && settings.LockScreen && !settings.Settings.MapAutoHeading);
+            Assert.Equal("route", settings.GpsFileName);
+            Assert.Equal(MapLink.Nokia, settings.Settings.MapLink);
+            Do("back", "do TripTapCommand Groups[0][0]");
+            var trip = Vm<TripViewModel>();
+            Assert.Equal("2.4 km", trip.DistanceFormat);
+            Assert.Equal(4 / 3.785411784, trip.FuelPrice, 4);
+        }
+
+        [Fact]
+        public void StatsSumTheYearsTripsPerMonth()
+        {
+            Launch();
+            Do("go /View/SettingsView.xaml", "set UnitsOption Metric", "back");
+            Do(TripsTests.NewTrip.Split('|'));
+            Do(TripsTests.Record.Split('|'));
+            Do("back", "go /View/StatsView.xaml");
+            var stats = Vm<StatsViewModel>();
+            Assert.Equal(2.432, stats.Year.Months[DateTime.Now.Month - 1].Distance, 3);
+            Assert.Equal(2.432 * 0.3 * 4, stats.Year.Price, 3);
+            Do("do PrevYearCommand");
+            Assert.Equal(0, stats.Year.Distance);
+            Do("do NextYearCommand", "do ConsumptionCommand");
+            Assert.Equal(2.432, stats.Year.Distance, 3);
+            Assert.False(stats.IsDistance);
+        }
+    }
+}
