@@ -44,6 +44,19 @@ namespace CarTracking.Tests
         }
 
         [Fact]
+        public void WaypointsComeBackFromGpx()
+        {
+            Launch();
+            Do(TripsTests.NewTrip.Split('|'));
+            Do(TripsTests.Record.Split('|'));
+            Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat Gpx", "signin", "back", "do TripTapCommand Groups[0][0]",
+                "do UploadCommand", "do NewFolderCommand", "set FolderName Trips", "do SaveCommand", "do SaveFolderCommand",
+                "do DeleteWaypointsCommand Waypoints", "do DownloadWaypointsCommand", "do FileTapCommand Parent.Items[0]");
+            var page = Vm<TripViewModel>();
+            Assert.Equal(new[] { 0, 1111, 2432, 2432 }, page.Waypoints.Select(w => w.Distance));
+        }
+
+        [Fact]
         public void FoldersAreBrowsedAndDeletedAndAWrongFileIsRefused()
         {
             Launch();
