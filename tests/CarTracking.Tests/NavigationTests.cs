@@ -25,7 +25,9 @@ namespace CarTracking.Tests
             Assert.Equal("Prague - Prague", Assert.Single(Vm<NavigationViewModel>().Navigation).Title);
             Do("back");
             Do(TripsTests.NewTrip.Split('|'));
-            Do("do EditCommand", "do NavigationTapCommand", "do NavigationTapCommand Navigation[0]", "do IconTapCommand", "do SelectIconCommand Icons[2]",
+            Do("do EditCommand", "set Trip.Title  ", "do SaveCommand");
+            Assert.Contains("SaveCommand is not available now", Output.ToString());
+            Do("do NavigationTapCommand", "do NavigationTapCommand Navigation[0]", "do IconTapCommand", "do SelectIconCommand Icons[2]",
                 "set Trip.Title Evening drive", "do SaveCommand");
             Assert.Equal("Prague - Prague", Vm<TripViewModel>().Trip.Navigation.Title);
             Restart();

@@ -46,6 +46,10 @@ namespace CarTracking.Tests
             Do("do NextYearCommand", "do ConsumptionCommand");
             Assert.Equal(2.432, stats.Year.Distance, 3);
             Assert.False(stats.IsDistance);
+            Do("back", "do TripTapCommand Groups[0][0]", "do StartCommand", "gps 50.03 14.01 10", "do StopCommand", "back", "go /View/StatsView.xaml");
+            Assert.Equal(2.432, stats.Year.Distance, 3);
+            Do("do RefreshCommand");
+            Assert.Equal(3.543, stats.Year.Distance, 3);
         }
     }
 }

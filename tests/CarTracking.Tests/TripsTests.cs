@@ -79,8 +79,8 @@ namespace CarTracking.Tests
             Do(NewTrip.Split('|'));
             Do(Record.Split('|'));
             var page = Vm<TripViewModel>();
-            Do("do WaypointHoldCommand Waypoints[1]", "do EmailTapCommand", "do PinTapCommand", "do PinTapCommand Pins[1]", "do SaveCommand");
-            Assert.Contains("http://here.com/map=50.01,14,16", Output.ToString());
+            Do("do WaypointHoldCommand Waypoints[1]", "do EmailTapCommand", "do MessageTapCommand", "do PinTapCommand", "do PinTapCommand Pins[1]", "do SaveCommand");
+            Assert.Contains("sms to :\nhttp://here.com/map=50.01,14,16", Output.ToString().Replace("\r", ""));
             Assert.Equal("Start", page.Waypoints[1].Pin.Title);
             Do("do WaypointHoldCommand Waypoints[0]", "do DeleteCommand", "answer ok");
             Assert.Equal(3, page.Waypoints.Count);
