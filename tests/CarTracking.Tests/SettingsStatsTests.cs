@@ -3,6 +3,8 @@ using CarTracking.Maps;
 using CarTracking.Units;
 using CarTracking.ViewModel;
 using CarTracking.ViewModel.Trip;
+using Microsoft.Phone.Maps.Controls;
+using Microsoft.Phone.Shell;
 using Xunit;
 
 namespace CarTracking.Tests
@@ -27,6 +29,8 @@ namespace CarTracking.Tests
             Do("back", "do TripTapCommand Groups[0][0]");
             var trip = Vm<TripViewModel>();
             Assert.Equal("2.4 km", trip.DistanceFormat);
+            Assert.Equal(MapColorMode.Dark, trip.ColorMode);
+            Assert.Equal(IdleDetectionMode.Enabled, PhoneApplicationService.Current.UserIdleDetectionMode);
             Assert.Equal(4 / 3.785411784, trip.FuelPrice, 4);
         }
 
