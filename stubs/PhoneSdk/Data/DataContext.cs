@@ -85,16 +85,6 @@ namespace System.Data.Linq
             }
         }
 
-        public void DeleteDatabase()
-        {
-            lock (sync)
-            {
-                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-                    if (store.FileExists(fileName)) store.DeleteFile(fileName);
-                Reset(null);
-            }
-        }
-
         public void SubmitChanges() => SubmitChanges(ConflictMode.FailOnFirstConflict);
 
         /// <summary>

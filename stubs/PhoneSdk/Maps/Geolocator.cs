@@ -13,7 +13,7 @@ namespace Windows.Devices.Geolocation
 {
     public enum PositionAccuracy { Default, High }
 
-    public enum PositionStatus { Ready, Initializing, NoData, Disabled, NotInitialized, NotAvailable }
+    public enum PositionStatus { Ready, Disabled, NotInitialized }
 
     public sealed class Geocoordinate
     {

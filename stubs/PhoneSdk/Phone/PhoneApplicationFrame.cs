@@ -12,13 +12,9 @@ namespace Microsoft.Phone.Controls
     {
         private readonly Stack<JournalEntry> backStack = new Stack<JournalEntry>();
 
-        public IEnumerable<JournalEntry> BackStack => backStack.ToList();
-
         public bool CanGoBack => backStack.Count > 0;
 
         public JournalEntry Current { get; private set; }
-
-        public Uri CurrentSource => Current?.Source;
 
         public event EventHandler<JournalEntryRemovedEventArgs> JournalEntryRemoved;
 
@@ -72,7 +68,7 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
+    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2 }
 }
 
 namespace System.Windows.Navigation
@@ -83,7 +79,7 @@ namespace System.Windows.Navigation
 
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
 
-    public enum NavigationMode { New, Back, Forward, Refresh, Reset }
+    public enum NavigationMode { New, Back, Refresh, Reset }
 
     public class JournalEntry
     {

@@ -56,8 +56,6 @@ namespace Microsoft.Phone.Shell
         public string WideContent1 { get; set; }
 
         public string WideContent2 { get; set; }
-
-        public string WideContent3 { get; set; }
     }
 
     public class ShellTile
@@ -68,7 +66,7 @@ namespace Microsoft.Phone.Shell
         public void Update(ShellTileData data)
         {
             var iconic = data as IconicTileData;
-            Console.WriteLine("tile: " + data.Title + (iconic == null ? "" : " | " + iconic.WideContent1 + " | " + iconic.WideContent2 + " | " + iconic.WideContent3));
+            Console.WriteLine("tile: " + data.Title + (iconic == null ? "" : " | " + iconic.WideContent1 + " | " + iconic.WideContent2));
         }
     }
 }

@@ -87,8 +87,6 @@ namespace System.Windows.Threading
 
         public TimeSpan Interval { get; set; }
 
-        public bool IsEnabled => timer != null;
-
         public event EventHandler Tick;
 
         public void Start()
