@@ -30,8 +30,8 @@ namespace CarTracking.Tests
         public void PinsAreAddedEditedAndDeletedUnlessUsed()
         {
             Launch();
-            Do(TripsTests.NewTrip.Split('|'));
-            Do(TripsTests.Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("do WaypointHoldCommand Waypoints[1]", "do PinTapCommand",
                 "do NewCommand", "set Pin.Title Home", "do SaveCommand", "do NewCommand", "set Pin.Title Work", "do SaveCommand",
                 "do NewCommand", "set Pin.Title Spare", "do SaveCommand", "do EditCommand Pins[4]", "set Pin.Title Office", "set Color Red", "do SaveCommand",

@@ -24,7 +24,7 @@ namespace CarTracking.Tests
             Do("do SaveCommand", "do EditCommand Navigation[0]", "gps 50.1 14.5", "do MeLocationCommand", "do CalculateRouteCommand", "do SaveCommand");
             Assert.Equal("Prague - Prague", Assert.Single(Vm<NavigationViewModel>().Navigation).Title);
             Do("back");
-            Do(TripsTests.NewTrip.Split('|'));
+            NewTrip();
             Do("do EditCommand", "set Trip.Title  ", "do SaveCommand");
             Assert.Contains("SaveCommand is not available now", Output.ToString());
             Do("do NavigationTapCommand", "do NavigationTapCommand Navigation[0]", "do IconTapCommand", "do SelectIconCommand Icons[2]",

@@ -45,6 +45,13 @@ namespace CarTracking.Tests
             }
         }
 
+        /// <summary>A trip with a new car, picked on the cars page, saved from the new trip page; the trip page is left open.</summary>
+        protected void NewTrip() => Do("do NewTripCommand", "do CarTapCommand", "do NewCommand", "set Car.Name Golf", "set Consumption 30", "do SaveCommand",
+            "do CarTapCommand Cars[0]", "set Trip.Title Morning drive", "set FuelPrice 4", "do SaveCommand");
+
+        /// <summary>Records three positions, 2432 m in all, on the open trip page.</summary>
+        protected void RecordTrip() => Do("gps 50 14 10", "do StartCommand", "gps 50.01 14 10", "gps 50.02 14.01 10", "do StopCommand");
+
         protected T Vm<T>() => Assert.IsType<T>(Phone.ViewModel);
 
         public void Dispose()

@@ -15,8 +15,8 @@ namespace CarTracking.Tests
         public void SettingsAreKeptAndFiguresFollowTheUnit()
         {
             Launch();
-            Do(TripsTests.NewTrip.Split('|'));
-            Do(TripsTests.Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("back", "go /View/SettingsView.xaml", "set UnitsOption Metric", "set ColorMode True", "set LockScreen True",
                 "set GpsFileName  route ", "set Settings.MapLink Nokia", "set Settings.MapAutoHeading False");
             Restart();
@@ -39,8 +39,8 @@ namespace CarTracking.Tests
         {
             Launch();
             Do("go /View/SettingsView.xaml", "set UnitsOption Metric", "back");
-            Do(TripsTests.NewTrip.Split('|'));
-            Do(TripsTests.Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("back", "go /View/StatsView.xaml");
             var stats = Vm<StatsViewModel>();
             Assert.Equal(2.432, stats.Year.Months[DateTime.Now.Month - 1].Distance, 3);

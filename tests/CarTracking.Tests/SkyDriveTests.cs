@@ -28,8 +28,8 @@ namespace CarTracking.Tests
         public void TripGoesUpIntoANewFolderAndComesBackWithItsWaypoints()
         {
             Launch();
-            Do(TripsTests.NewTrip.Split('|'));
-            Do(TripsTests.Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("do UploadCommand");
             Assert.Equal("/View/SettingsView.xaml?pivotIndex=3", Phone.Page);
             Do("signin", "back", "do UploadCommand", "do NewFolderCommand", "do SaveCommand",
@@ -47,8 +47,8 @@ namespace CarTracking.Tests
         public void WaypointsComeBackFromGpx()
         {
             Launch();
-            Do(TripsTests.NewTrip.Split('|'));
-            Do(TripsTests.Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat Gpx", "signin", "back", "do TripTapCommand Groups[0][0]",
                 "do UploadCommand", "do NewFolderCommand", "set FolderName Trips", "do SaveCommand", "do SaveFolderCommand",
                 "do DeleteWaypointsCommand Waypoints", "do DownloadWaypointsCommand", "do FileTapCommand Parent.Items[0]");

@@ -8,13 +8,11 @@ namespace CarTracking.Tests
 {
     public class TripsTests : PhoneTests
     {
-        internal const string NewTrip = "do NewTripCommand|do CarTapCommand|do NewCommand|set Car.Name Golf|set Consumption 30|do SaveCommand|do CarTapCommand Cars[0]|set Trip.Title Morning drive|set FuelPrice 4|do SaveCommand";
-
         [Fact]
         public void NewTripWithNewCarIsSavedAndListed()
         {
             Launch();
-            Do(NewTrip.Split('|'));
+            NewTrip();
             Assert.Equal("/View/Trip/TripView.xaml", Phone.Page);
             Do("back");
             var trip = Assert.Single(Vm<MainViewModel>().Groups.Single());
@@ -23,14 +21,12 @@ namespace CarTracking.Tests
             Assert.Equal("Morning drive", new DatabaseService().Trips.Single().Title);
         }
 
-        internal const string Record = "gps 50 14 10|do StartCommand|gps 50.01 14 10|gps 50.02 14.01 10|do StopCommand";
-
         [Fact]
         public void RecordedTripKeepsItsWaypointsAfterRestart()
         {
             Launch();
-            Do(NewTrip.Split('|'));
-            Do(Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             Do("back");
             Assert.Contains("tile: Car Trip Logger | Morning drive | Golf", Output.ToString());
             Restart();
@@ -44,7 +40,7 @@ namespace CarTracking.Tests
         public void FavouritesFollowAndDeleteAsksFirst()
         {
             Launch();
-            Do(NewTrip.Split('|'));
+            NewTrip();
             Do("do AddFavouriteCommand Trip", "back");
             var main = Vm<MainViewModel>();
             Assert.Single(main.FavouriteTrips);
@@ -61,8 +57,8 @@ namespace CarTracking.Tests
         public void TripPageDrawsAndMovesTheMap()
         {
             Launch();
-            Do(NewTrip.Split('|'));
-            Do(Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             var page = Vm<TripViewModel>();
             Do("do ZoomInCommand", "do PitchDownCommand", "do HeadingLeftCommand", "do MapFullScreenCommand", "do DrawRoutesCommand", "do CalculateRoutesCommand");
             Assert.Equal(15.15, page.ZoomLevel, 3);
@@ -76,8 +72,8 @@ namespace CarTracking.Tests
         public void WaypointPageSetsPinSendsAndDeletes()
         {
             Launch();
-            Do(NewTrip.Split('|'));
-            Do(Record.Split('|'));
+            NewTrip();
+            RecordTrip();
             var page = Vm<TripViewModel>();
             Do("do WaypointHoldCommand Waypoints[1]", "do EmailTapCommand", "do MessageTapCommand", "do PinTapCommand", "do PinTapCommand Pins[1]", "do SaveCommand");
             Assert.Contains("sms to :\nhttp://here.com/map=50.01,14,16", Output.ToString().Replace("\r", ""));
