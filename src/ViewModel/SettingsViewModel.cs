@@ -299,8 +299,8 @@ namespace CarTracking.ViewModel
             GpsFileFormats = new ObservableCollection<FileFormat>();
             foreach (FileFormat mode in FileFormat.GetValues(typeof(FileFormat)))
             {
-                // Db is left out of the GPS export choices.
-                if (mode != FileFormat.Db)
+                // Xml and Db are left out of the GPS export choices.
+                if (mode != FileFormat.Xml && mode != FileFormat.Db)
                     GpsFileFormats.Add(mode);
             }
         }

@@ -21,7 +21,9 @@ namespace CarTracking.Tests
             Assert.Equal("Brno - Prague", form.From + " - " + form.To);
             Assert.Equal(3, form.Waypoints.Count);
             Assert.Equal("Arrive at Prague", form.Directions.Last().InstructionText);
-            Do("do SaveCommand", "do EditCommand Navigation[0]", "gps 50.1 14.5", "do MeLocationCommand", "do CalculateRouteCommand", "do SaveCommand");
+            Do("do SaveCommand", "do EditCommand Navigation[0]", "gps 50.1 14.5", "do MeLocationCommand", "do CalculateRouteCommand");
+            var distance = Vm<EditNavigationViewModel>().Distance;
+            Do("do SaveCommand", "do NewCommand", "do SaveCommand", "back");
             Assert.Equal("Prague - Prague", Assert.Single(Vm<NavigationViewModel>().Navigation).Title);
             Do("back");
             NewTrip();
@@ -33,7 +35,9 @@ namespace CarTracking.Tests
             Restart();
             var trip = new DatabaseService().Trips.Single();
             Assert.Equal("Evening drive|Home", trip.Title + "|" + trip.Icon);
-            Do("go /View/Navigation/NavigationView.xaml", "do DeleteCommand Navigation[0]", "answer ok");
+            Do("go /View/Navigation/NavigationView.xaml", "do EditCommand Navigation[0]");
+            Assert.Equal(distance, Vm<EditNavigationViewModel>().Distance);
+            Do("back", "do DeleteCommand Navigation[0]", "answer ok");
             Assert.Empty(new DatabaseService().Navigation);
         }
     }

@@ -49,7 +49,7 @@ namespace CarTracking.Tests
             Launch();
             NewTrip();
             RecordTrip();
-            Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat Gpx", "signin", "back", "do TripTapCommand Groups[0][0]",
+            Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat GpsFileFormats[0]", "signin", "back", "do TripTapCommand Groups[0][0]",
                 "do UploadCommand", "do NewFolderCommand", "set FolderName Trips", "do SaveCommand", "do SaveFolderCommand",
                 "do DeleteWaypointsCommand Waypoints", "do DownloadWaypointsCommand", "do FileTapCommand Parent.Items[0]");
             var page = Vm<TripViewModel>();

@@ -78,6 +78,11 @@ namespace CarTracking.Tests
             Do("do WaypointHoldCommand Waypoints[1]", "do EmailTapCommand", "do MessageTapCommand", "do PinTapCommand", "do PinTapCommand Pins[1]", "do SaveCommand");
             Assert.Contains("sms to :\nhttp://here.com/map=50.01,14,16", Output.ToString().Replace("\r", ""));
             Assert.Equal("Start", page.Waypoints[1].Pin.Title);
+            Do("do RemovePinCommand Waypoints[1]", "back");
+            Restart();
+            Do("do TripTapCommand Groups[0][0]", "do DrawWaypointsCommand");
+            page = Vm<TripViewModel>();
+            Assert.Equal(2, page.Trip.Pins.Count);
             Do("do WaypointHoldCommand Waypoints[0]", "do DeleteCommand", "answer ok");
             Assert.Equal(3, page.Waypoints.Count);
             Do("do DeleteWaypointsCommand Waypoints");

@@ -1,9 +1,10 @@
 /*
  * Edits a saved route on a page of its own. When the page loads, it takes the optimization and
- * waypoints of the route chosen in NavigationViewModel, adds each waypoint through AddWaypoint and
+ * waypoints of the route chosen in NavigationViewModel, adds a copy of each through AddWaypoint and
  * runs the route calculation once. Saving sends the edited route as an "Update" notification,
  * which NavigationViewModel applies to its selected route, and then returns to the previous page.
  */
+using System.Device.Location;
 using CarTracking.Services;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Ioc;
@@ -32,11 +33,10 @@ namespace CarTracking.ViewModel.Navigation
             var n = SimpleIoc.Default.GetInstance<NavigationViewModel>().SelectedNavigation;
 
             Navigation.Optimization = n.Optimization;
-            Navigation.Waypoints = n.Waypoints;
 
             for (int i = 0; i < n.Waypoints.Count; i++)
             {
-                AddWaypoint(n.Waypoints[i], - 1);
+                AddWaypoint((GeoCoordinate)n.Waypoints[i], - 1);
             }
 
             CalculateRouteCommand.Execute(null);

@@ -583,7 +583,7 @@ namespace CarTracking.ViewModel.Navigation
             }
         }
 
-        void ClearRoute()
+        protected void ClearRoute()
         {
             // Resets every route result: it removes the drawn route, empties the directions and
             // zeroes distance and time.

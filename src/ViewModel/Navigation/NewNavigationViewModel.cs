@@ -39,9 +39,8 @@ namespace CarTracking.ViewModel.Navigation
 
 			FromLocation = null;
 			ToLocation = null;
-			Distance = 0;
-			EstimatedTime = TimeSpan.FromSeconds( 0 );
-			Directions.Clear(); Waypoints.Clear();
+			ClearRoute();
+			Waypoints.Clear();
 			Navigation = null;
 
 			navigation.GoBack();

@@ -1435,6 +1435,7 @@ namespace CarTracking.ViewModel.Trip
 
             PinTapCommand = new RelayCommand<Waypoint>(PinTap, w => CommandsCanExecute);
 
+            RemovePinCommand = new RelayCommand<Waypoint>(w => RemovePin(Trip, w), w => CommandsCanExecute);
             DeleteWaypointCommand = new RelayCommand<Waypoint>(DeleteWaypoint, w => CommandsCanExecute);
             DeleteWaypointsCommand = new RelayCommand<IList>(list => list.Cast<Waypoint>().ToList().ForEach(DeleteWaypoint), list => CommandsCanExecute);
 
