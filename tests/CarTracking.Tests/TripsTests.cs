@@ -52,7 +52,7 @@ namespace CarTracking.Tests
             Assert.Empty(main.Groups);
             Assert.Empty(new DatabaseService().Trips);
         }
-    
+
         [Fact]
         public void TripPageDrawsAndMovesTheMap()
         {
