@@ -70,9 +70,19 @@ namespace CarTracking.Services
         {
             if (EnsureMainFrame())
             {
-                mainFrame.Navigate(pageUri);
+                // Navigation completes later, so the entry it leaves behind is removed once the
+                // frame has navigated.
                 if (removeFromJournal)
-                    mainFrame.RemoveBackEntry();
+                {
+                    NavigatedEventHandler removeBackEntry = null;
+                    removeBackEntry = (s, e) =>
+                    {
+                        mainFrame.Navigated -= removeBackEntry;
+                        mainFrame.RemoveBackEntry();
+                    };
+                    mainFrame.Navigated += removeBackEntry;
+                }
+                mainFrame.Navigate(pageUri);
             }
         }
     }

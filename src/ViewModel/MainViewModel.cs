@@ -264,7 +264,8 @@ namespace CarTracking.ViewModel
 
 			try
 			{
-				db.Waypoints.DeleteAllOnSubmit(trip.Waypoints);
+				// A trip not opened in this session has no waypoints loaded; its stored ones go too.
+				db.Waypoints.DeleteAllOnSubmit(trip.Waypoints ?? db.Waypoints.Where(w => w.tripId == trip.Id).ToList());
 				db.Trips.DeleteOnSubmit(trip);
 				db.SubmitChanges(ConflictMode.ContinueOnConflict);
 			}
@@ -379,7 +380,7 @@ namespace CarTracking.ViewModel
 		/// <summary>
 		/// Pending changes are submitted first, on a background thread, so that newly added or
 		/// deleted trips are counted. Count and Sum run after the await. If a period has no rows,
-		/// its previous values stay. Each assignment raises PropertyChanged on the CurrentStats
+		/// its values are reset to zero. Each assignment raises PropertyChanged on the CurrentStats
 		/// object, and the *StatsPropertyChanged handlers turn that into updates of the formatted
 		/// properties.
 		/// </summary>
@@ -417,6 +418,8 @@ namespace CarTracking.ViewModel
 				MonthStats.Distance = monthStats.Sum(d => d.Distance);
 				MonthStats.ElapsedTime = monthStats.Sum(d => d.ElapsedTime);
 			}
+			else
+				MonthStats.Distance = MonthStats.ElapsedTime = 0;
 
 			// Set stats for week
 			if (weekStats != null && weekStats.Count() > 0)
@@ -424,6 +427,8 @@ namespace CarTracking.ViewModel
 				WeekStats.Distance = weekStats.Sum(d => d.Distance);
 				WeekStats.ElapsedTime = weekStats.Sum(d => d.ElapsedTime);
 			}
+			else
+				WeekStats.Distance = WeekStats.ElapsedTime = 0;
 
 			// Set stats for today
 			if (todayStats != null && todayStats.Count() > 0)
@@ -431,6 +436,8 @@ namespace CarTracking.ViewModel
 				TodayStats.Distance = todayStats.Sum(d => d.Distance);
 				TodayStats.ElapsedTime = todayStats.Sum(d => d.ElapsedTime);
 			}
+			else
+				TodayStats.Distance = TodayStats.ElapsedTime = 0;
 
 			isInitStats = true;
 
@@ -531,6 +538,7 @@ namespace CarTracking.ViewModel
 			{
 				RaisePropertyChanged(() => MonthDistanceFormat);
 				RaisePropertyChanged(() => MonthDistancePerc);
+				RaisePropertyChanged(() => WeekDistancePerc);
 			}
 			else if (e.PropertyName == "ElapsedTime")
 			{
@@ -643,6 +651,7 @@ namespace CarTracking.ViewModel
 			{
 				RaisePropertyChanged(() => WeekDistanceFormat);
 				RaisePropertyChanged(() => WeekDistancePerc);
+				RaisePropertyChanged(() => TodayDistancePerc);
 			}
 			else if (e.PropertyName == "ElapsedTime")
 			{

@@ -140,8 +140,8 @@ namespace CarTracking.ViewModel
             get { return _selectedIndex; }
             set
             {
-                // A -1 from the view is ignored so the chosen month survives; only
-                // CheckSelectedIndex clears the selection, by writing the field directly.
+                // A -1 from the view is ignored so the chosen month survives; CheckSelectedIndex
+                // writes the field directly.
                 if (value == -1)
                     return;
 
@@ -269,10 +269,10 @@ namespace CarTracking.ViewModel
         private void CheckSelectedIndex()
         {
             // This happens when moving from a past year of 12 months to the current year with
-            // fewer, e.g. index 10 when only 3 months exist. The field is set to -1 because the
-            // setter ignores -1, and the next Refresh then selects the current month.
+            // fewer, e.g. index 10 when only 3 months exist. The field is then set to the last
+            // month, which in the current year is the current month.
             if (SelectedIndex >= Year.Months.Count)
-                _selectedIndex = -1;
+                _selectedIndex = Year.Months.Count - 1;
 
             RaisePropertyChanged(() => SelectedIndex);
         }

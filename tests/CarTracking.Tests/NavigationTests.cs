@@ -32,6 +32,9 @@ namespace CarTracking.Tests
             Do("do NavigationTapCommand", "do NavigationTapCommand Navigation[0]", "do IconTapCommand", "do SelectIconCommand Icons[2]",
                 "set Trip.Title Evening drive", "do SaveCommand");
             Assert.Equal("Prague - Prague", Vm<TripViewModel>().Trip.Navigation.Title);
+            var directions = Vm<TripViewModel>().Directions.Count;
+            Do("do EditCommand", "back");
+            Assert.Equal(directions, Vm<TripViewModel>().Directions.Count);
             Restart();
             var trip = new DatabaseService().Trips.Single();
             Assert.Equal("Evening drive|Home", trip.Title + "|" + trip.Icon);

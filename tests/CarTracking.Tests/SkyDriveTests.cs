@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Windows.Threading;
 using CarTracking.Services;
 using CarTracking.ViewModel;
 using CarTracking.ViewModel.Car;
@@ -49,11 +51,14 @@ namespace CarTracking.Tests
             Launch();
             NewTrip();
             RecordTrip();
-            Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat GpsFileFormats[0]", "signin", "back", "do TripTapCommand Groups[0][0]",
-                "do UploadCommand", "do NewFolderCommand", "set FolderName Trips", "do SaveCommand", "do SaveFolderCommand",
+            Do("back", "go /View/SettingsView.xaml", "set Settings.GpsFileFormat GpsFileFormats[0]", "signin", "back", "do TripTapCommand Groups[0][0]");
+            // A phone set to Saudi Arabic counts years in the Hijri calendar; the file keeps Gregorian ones.
+            UiLoop.Current.Post(_ => CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ar-SA"), null);
+            Do("do UploadCommand", "do NewFolderCommand", "set FolderName Trips", "do SaveCommand", "do SaveFolderCommand",
                 "do DeleteWaypointsCommand Waypoints", "do DownloadWaypointsCommand", "do FileTapCommand Parent.Items[0]");
             var page = Vm<TripViewModel>();
             Assert.Equal(new[] { 0, 1111, 2432, 2432 }, page.Waypoints.Select(w => w.Distance));
+            Assert.All(page.Waypoints, w => Assert.Equal(DateTime.UtcNow.Year, w.AbsoluteTime.Year));
         }
 
         [Fact]

@@ -52,6 +52,9 @@ namespace CarTracking.Tests
             Assert.Equal(11, main.TodayDistanceFormat);
             Assert.Equal(11, main.MonthDistanceFormat);
             Assert.Equal(100, main.TodayDistancePerc);
+            Do("do DeleteCommand Groups[0][0]", "answer ok", "do GetStatsCommand");
+            Assert.Equal(0, main.TodayDistanceFormat);
+            Assert.Equal(2, new DatabaseService().Trips.Count());
             foreach (var (command, page) in new[] { ("SettingsCommand", "/View/SettingsView.xaml"), ("StatsCommand", "/View/StatsView.xaml"), ("NewTripCommand", "/View/Trip/NewTripView.xaml") })
             {
                 Do("do " + command);

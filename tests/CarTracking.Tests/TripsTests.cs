@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Windows.Threading;
 using CarTracking.Services;
 using CarTracking.ViewModel;
 using CarTracking.ViewModel.Trip;
@@ -66,6 +68,10 @@ namespace CarTracking.Tests
             Assert.Equal(34.72, page.Heading, 2);
             Assert.Contains("map: Add route of 2434 m", Output.ToString());
             Assert.InRange(page.Trip.Distance, 2430, 2440);
+            // Leaving the page while the route is calculated cancels it and leaves the commands on.
+            UiLoop.Current.Post(_ => { page.CalculateRoutesCommand.Execute(null); App.RootFrame.Navigate(new Uri("/View/Trip/EditTripView.xaml", UriKind.Relative)); }, null);
+            Do("back");
+            Assert.True(page.CommandsCanExecute);
         }
 
         [Fact]

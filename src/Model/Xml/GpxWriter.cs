@@ -19,7 +19,7 @@ namespace CarTracking.Model.Xml {
 
 				writer.WriteStartElement("gpx");
 				writer.WriteAttributeString("version", "1.1");
-				writer.WriteAttributeString("creater", "Car Tracking");
+				writer.WriteAttributeString("creator", "Car Tracking");
 			}
 
 

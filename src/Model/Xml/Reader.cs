@@ -26,8 +26,9 @@ namespace CarTracking.Model.Xml
 
         protected DateTime ReadDateTime(string value)
         {
-            DateTime result = DateTime.UtcNow;
-            DateTime.TryParse(value, null, DateTimeStyles.AdjustToUniversal, out result);
+            DateTime result;
+            if (!DateTime.TryParse(value, null, DateTimeStyles.AdjustToUniversal, out result))
+                result = DateTime.UtcNow;
             return result;
         }
 

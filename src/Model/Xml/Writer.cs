@@ -39,7 +39,7 @@ namespace CarTracking.Model.Xml
         {
             // The trailing Z is a literal and no conversion happens, so the value passed in has to
             // be in UTC already.
-            return dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'");
+            return dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -515,7 +515,8 @@ namespace CarTracking.ViewModel.Navigation
             // An end that is not set is only a raw map-hold point, so it is dropped here and
             // replaced by the assignment below. Example: [a, b, c] with no ends becomes [b] after
             // the two removals and [A, b, C] after the assignments, where A and C are the
-            // looked-up locations. If a lookup yields null, the setter adds nothing for that end.
+            // looked-up locations. If a lookup yields null, a set end stays and an unset one gets
+            // nothing.
             if (FromLocation == null)
             {
                 Waypoints.RemoveAt(0);
@@ -525,8 +526,8 @@ namespace CarTracking.ViewModel.Navigation
                 Waypoints.RemoveAt(Waypoints.Count - 1);
             }
 
-            FromLocation = waypointFrom;
-            ToLocation = waypointTo;
+            FromLocation = waypointFrom ?? FromLocation;
+            ToLocation = waypointTo ?? ToLocation;
 
             // With fewer than two points left, no query runs and no message is shown.
             if (Waypoints.Count > 1)
@@ -788,10 +789,12 @@ namespace CarTracking.ViewModel.Navigation
                 if (position != null)
                 {
                     MapLocation location = await GetMapLocationAsync(position.Coordinate.ToGeoCoordinate());
-                    // The device position becomes the start, replacing any existing start entries.
-                    // The map is then centred on the looked-up address at the default zoom.
-                    FromLocation = location;
-                    MapSetView(location.GeoCoordinate);
+                    // The device position becomes the start, replacing any existing start entries,
+                    // when its address is found. The map is then centred on the looked-up address
+                    // at the default zoom, or on the device position when no address is found.
+                    if (location != null)
+                        FromLocation = location;
+                    MapSetView(location != null ? location.GeoCoordinate : position.Coordinate.ToGeoCoordinate());
                 }
             }
             catch (Exception e)

@@ -114,11 +114,11 @@ namespace CarTracking.ViewModel.SkyDrive
 
             set
             {
-                // For example, FileFormat.Gpx gives ".\.(gpx)", and any value without its own case
-                // gives ".\.(gpx|kml)".
+                // For example, FileFormat.Gpx gives ".\.(gpx)$", and any value without its own case
+                // gives ".\.(gpx|kml)$".
                 if (this.Set(() => this.FileFormat, ref this._fileFormat, value))
                 {
-                    this.regPattern = String.Format(@".\.({0})", this.GetExtensions());
+                    this.regPattern = String.Format(@".\.({0})$", this.GetExtensions());
                 }
             }
         }
@@ -237,10 +237,14 @@ namespace CarTracking.ViewModel.SkyDrive
             catch (LiveConnectException ex)
             {
                 // Only the duplicate-name error is reported to the user; any other service error
-                // code is dropped silently.
+                // is logged.
                 if (ex.ErrorCode == "resource_already_exists")
                 {
                     this.DialogMessage(name, AppResources.FolderNameExists);
+                }
+                else
+                {
+                    ex.Write();
                 }
             }
             catch (Exception ex)
@@ -312,6 +316,8 @@ namespace CarTracking.ViewModel.SkyDrive
             // "me/skydrive/files?locale=en-US".
             path += "/files?locale=" + CultureInfo.CurrentCulture.Name;
             var items = new ObservableCollection<Object>();
+            // Kept before the await, since a folder tap may change Parent while the list loads.
+            var parent = this.Parent;
 
             try
             {
@@ -357,7 +363,7 @@ namespace CarTracking.ViewModel.SkyDrive
 
             // Assigned even after an exception, so the folder shows whatever entries were read
             // before the failure, possibly none.
-            this.Parent.Items = items;
+            parent.Items = items;
             // Raised explicitly so bindings on Parent, including its Items, are refreshed after
             // the collection is replaced.
             this.RaisePropertyChanged(() => this.Parent);

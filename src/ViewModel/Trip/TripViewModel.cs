@@ -777,6 +777,7 @@ namespace CarTracking.ViewModel.Trip
                 {
                     Log.Write(ex);
 
+                    CommandsCanExecute = true;
                     ResetProgressBar();
 
                     return;
@@ -1470,6 +1471,10 @@ namespace CarTracking.ViewModel.Trip
             SetProgressBar();
 
             CommandsCanExecute = false;
+
+            // A route and turn list drawn on an earlier visit are removed before they are shown
+            // again.
+            ResetNavigation();
 
             Trip.Navigation = navigation;
 
