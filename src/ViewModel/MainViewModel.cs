@@ -265,7 +265,7 @@ namespace CarTracking.ViewModel
 			try
 			{
 				// A trip not opened in this session has no waypoints loaded; its stored ones go too.
-				db.Waypoints.DeleteAllOnSubmit(trip.Waypoints ?? db.Waypoints.Where(w => w.tripId == trip.Id).ToList());
+				db.Waypoints.DeleteAllOnSubmit(trip.Waypoints ?? db.GetWaypointsAsync(trip.Id).Result);
 				db.Trips.DeleteOnSubmit(trip);
 				db.SubmitChanges(ConflictMode.ContinueOnConflict);
 			}

@@ -788,13 +788,17 @@ namespace CarTracking.ViewModel.Navigation
                 Geoposition position = await App.Geolocator.GetGeopositionAsync(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10)).AsTask(token);
                 if (position != null)
                 {
-                    MapLocation location = await GetMapLocationAsync(position.Coordinate.ToGeoCoordinate());
+                    GeoCoordinate coordinate = position.Coordinate.ToGeoCoordinate();
+                    MapLocation location = await GetMapLocationAsync(coordinate);
                     // The device position becomes the start, replacing any existing start entries,
                     // when its address is found. The map is then centred on the looked-up address
                     // at the default zoom, or on the device position when no address is found.
                     if (location != null)
+                    {
                         FromLocation = location;
-                    MapSetView(location != null ? location.GeoCoordinate : position.Coordinate.ToGeoCoordinate());
+                        coordinate = location.GeoCoordinate;
+                    }
+                    MapSetView(coordinate);
                 }
             }
             catch (Exception e)
