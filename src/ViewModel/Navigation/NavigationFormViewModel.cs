@@ -398,7 +398,7 @@ namespace CarTracking.ViewModel.Navigation
         public bool ZoomInCommandCanExecute
         {
             // Zoom-in is allowed only below 20, the upper bound ZoomIn clamps to.
-            get { return ZoomLevel < 20; }
+            get { return ZoomLevel < MapParams.MaxZoomLevel; }
         }
 
         public double ZoomLevel
@@ -419,7 +419,7 @@ namespace CarTracking.ViewModel.Navigation
         public bool ZoomOutCommandCanExecute
         {
             // Zoom-out is allowed only above 1, the lower bound ZoomOut clamps to.
-            get { return ZoomLevel > 1; }
+            get { return ZoomLevel > MapParams.MinZoomLevel; }
         }
 
         #endregion properties
@@ -694,7 +694,7 @@ namespace CarTracking.ViewModel.Navigation
             Directions = new ObservableCollection<RouteManeuver>();
 
             // Map zoom level
-            ZoomLevel = 1;
+            ZoomLevel = MapParams.MinZoomLevel;
         }
 
         /// <summary>
@@ -864,7 +864,7 @@ namespace CarTracking.ViewModel.Navigation
             // and zoom return to their starting values.
             UnregisterMessenger();
             PivotIndex = 0;
-            ZoomLevel = 1;
+            ZoomLevel = MapParams.MinZoomLevel;
         }
 
         void RemoveMapRoute()
@@ -1095,15 +1095,15 @@ namespace CarTracking.ViewModel.Navigation
         void ZoomIn()
         {
             // Each step is 0.15 and the result is clamped: 19.9 gives 20.05, which is cut to 20.
-            double zoom = ZoomLevel + 0.15;
-            ZoomLevel = zoom > 20 ? 20 : zoom;
+            double zoom = ZoomLevel + MapParams.ZoomStep;
+            ZoomLevel = zoom > MapParams.MaxZoomLevel ? MapParams.MaxZoomLevel : zoom;
         }
 
         void ZoomOut()
         {
             // The result is clamped at 1: for example, 1.1 gives 0.95, which becomes 1.
-            double zoom = ZoomLevel - 0.15;
-            ZoomLevel = zoom < 1 ? 1 : zoom;
+            double zoom = ZoomLevel - MapParams.ZoomStep;
+            ZoomLevel = zoom < MapParams.MinZoomLevel ? MapParams.MinZoomLevel : zoom;
         }
         #endregion private-methods
     }

@@ -48,7 +48,7 @@ namespace CarTracking.ViewModel.Trip
 			{
 				// Clamped to 1..100 in the display unit before conversion: 0.5 becomes 1, and 250
 				// becomes 100.
-				_fuelPrice = value < 1 ? 1 : value > 100 ? 100 : value;
+				_fuelPrice = value < Model.Trip.MinFuelPrice ? Model.Trip.MinFuelPrice : value > Model.Trip.MaxFuelPrice ? Model.Trip.MaxFuelPrice : value;
 				RaisePropertyChanged( () => FuelPrice );
 				// Stored in metric and rounded to 5 decimals. Trip must already exist.
 				Trip.FuelPrice = Math.Round( fuelPriceConverter.ConvertToMetric( _fuelPrice, Settings.Unit ), 5 );

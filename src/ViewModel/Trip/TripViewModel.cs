@@ -463,7 +463,7 @@ namespace CarTracking.ViewModel.Trip
         {
             // Tilting is possible only when zoomed in beyond 6 and below the 75 limit that
             // PitchDown clamps to.
-            get { return ZoomLevel > 6 && Pitch < 75; }
+            get { return ZoomLevel > 6 && Pitch < MapParams.MaxPitch; }
         }
 
         public RelayCommand PitchDownCommand { get; private set; }
@@ -471,7 +471,7 @@ namespace CarTracking.ViewModel.Trip
         public bool PitchUpCanExecute
         {
             // Allowed only above zoom 6 and while any tilt remains to undo.
-            get { return ZoomLevel > 6 && Pitch > 0; }
+            get { return ZoomLevel > 6 && Pitch > MapParams.MinPitch; }
         }
 
         public RelayCommand PitchUpCommand { get; private set; }
@@ -568,7 +568,7 @@ namespace CarTracking.ViewModel.Trip
         public bool ZoomInCanExecute
         {
             // 20 is the same ceiling ZoomIn clamps to.
-            get { return ZoomLevel < 20; }
+            get { return ZoomLevel < MapParams.MaxZoomLevel; }
         }
 
         public RelayCommand ZoomInCommand { get; private set; }
@@ -593,7 +593,7 @@ namespace CarTracking.ViewModel.Trip
         public bool ZoomOutCanExecute
         {
             // 1 is the floor ZoomOut clamps to and the level InitMap starts from.
-            get { return ZoomLevel > 1; }
+            get { return ZoomLevel > MapParams.MinZoomLevel; }
         }
 
         public RelayCommand ZoomOutCommand { get; private set; }
@@ -1358,12 +1358,12 @@ namespace CarTracking.ViewModel.Trip
         private void HeadingLeft()
         {
             // Left adds 2 and right subtracts 2, so repeated taps turn the map in steps of 2.
-            Heading += 2;
+            Heading += MapParams.HeadingStep;
         }
 
         private void HeadingRight()
         {
-            Heading -= 2;
+            Heading -= MapParams.HeadingStep;
         }
 
         private void Init()
@@ -1459,7 +1459,7 @@ namespace CarTracking.ViewModel.Trip
             MapCenter = new GeoCoordinate();
             // Starts at the lowest zoom, which also makes the zoom and pitch commands re-query
             // through the ZoomLevel setter.
-            ZoomLevel = 1;
+            ZoomLevel = MapParams.MinZoomLevel;
         }
 
         /// <summary>
@@ -1667,22 +1667,16 @@ namespace CarTracking.ViewModel.Trip
 
         private void PitchDown()
         {
-            const double pitch = 2.5;
-            const double maxPitch = 75;
-
             // Steps of 2.5 clamped at 75: from 73.5 the next step gives 75, not 76.
-            double newPitch = Pitch + pitch;
-            Pitch = newPitch > maxPitch ? maxPitch : newPitch;
+            double newPitch = Pitch + MapParams.PitchStep;
+            Pitch = newPitch > MapParams.MaxPitch ? MapParams.MaxPitch : newPitch;
         }
 
         private void PitchUp()
         {
-            const double pitch = 2.5;
-            const double minPitch = 0;
-
             // From 1.5 a step would give -1, so the pitch is clamped to 0.
-            double newPitch = Pitch - pitch;
-            Pitch = newPitch < minPitch ? minPitch : newPitch;
+            double newPitch = Pitch - MapParams.PitchStep;
+            Pitch = newPitch < MapParams.MinPitch ? MapParams.MinPitch : newPitch;
         }
 
         /// <summary>
@@ -2346,22 +2340,16 @@ namespace CarTracking.ViewModel.Trip
 
         private void ZoomIn()
         {
-            const double zoom = 0.15;
-            const double maxZoom = 20;
-
             // Steps of 0.15 clamped at 20: from 19.9 the next step gives 20, not 20.05.
-            double newZoom = ZoomLevel + zoom;
-            ZoomLevel = newZoom > maxZoom ? maxZoom : newZoom;
+            double newZoom = ZoomLevel + MapParams.ZoomStep;
+            ZoomLevel = newZoom > MapParams.MaxZoomLevel ? MapParams.MaxZoomLevel : newZoom;
         }
 
         private void ZoomOut()
         {
-            const double zoom = 0.15;
-            const double minZoom = 1;
-
             // From 1.1 a step would give 0.95, so the zoom is clamped to 1.
-            double newZoom = ZoomLevel - zoom;
-            ZoomLevel = newZoom < minZoom ? minZoom : newZoom;
+            double newZoom = ZoomLevel - MapParams.ZoomStep;
+            ZoomLevel = newZoom < MapParams.MinZoomLevel ? MapParams.MinZoomLevel : newZoom;
         }
     }
 }
