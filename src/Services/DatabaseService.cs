@@ -108,9 +108,9 @@ namespace CarTracking.Services
         {
             var result = new TaskCompletionSource<Pin>();
 
-            var t = Pins.SingleOrDefault(p => p.Id == id);
+            var pin = Pins.SingleOrDefault(p => p.Id == id);
 
-            result.SetResult(t);
+            result.SetResult(pin);
             return result.Task;
         }
 
@@ -274,24 +274,24 @@ namespace CarTracking.Services
         public bool IsCarUsed(int carId)
         {
             // True when at least one trip refers to the car.
-            var t = Trips.Where(t1 => t1.Car.Id == carId);
-            return t.Count() > 0;
+            var trips = Trips.Where(t => t.Car.Id == carId);
+            return trips.Count() > 0;
         }
 
         public bool IsPinUsing(int pinId)
         {
-            var t = Waypoints.Where(w => w.Pin.Id == pinId).ToList();
-            return t.Count() > 0;
+            var waypoints = Waypoints.Where(w => w.Pin.Id == pinId).ToList();
+            return waypoints.Count() > 0;
         }
 
         public void StopRunningTrip()
         {
             // Throws if more than one trip is marked running. The cleared flag is only tracked
             // here and is saved when SubmitChanges is next called on this context.
-            var t = Trips.SingleOrDefault(t1 => t1.IsRunning == true);
-            if (t != null)
+            var trip = Trips.SingleOrDefault(t => t.IsRunning == true);
+            if (trip != null)
             {
-                t.IsRunning = false;
+                trip.IsRunning = false;
             }
         }
     }

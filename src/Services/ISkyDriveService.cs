@@ -22,7 +22,7 @@ namespace CarTracking.Services
         Task<Stream> DownloadFileAsync(string path, CancellationToken ct, Progress<LiveOperationProgress> progress);
         Task<object> GetFolderAsync(string path);
         Task<IDictionary<string, object>> GetMeAsync();
-        Task<IDictionary<string, object>> GetQuoteAsync();
+        Task<IDictionary<string, object>> GetQuotaAsync();
         void SignIn(LiveConnectSession session);
         void SignOut();
         Task UploadFileAsync(string folderId, string name, Stream stream, CancellationToken ct, Progress<LiveOperationProgress> progress);

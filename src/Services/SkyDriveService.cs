@@ -51,7 +51,7 @@ namespace CarTracking.Services
             return (await client.GetAsync("me")).Result;
         }
 
-        public async Task<IDictionary<string, object>> GetQuoteAsync()
+        public async Task<IDictionary<string, object>> GetQuotaAsync()
         {
             return (await client.GetAsync("me/skydrive/quota")).Result;
         }

@@ -272,9 +272,9 @@ namespace CarTracking.ViewModel
         {
             try
             {
-                var quote = await SkyDrive.GetQuoteAsync();
-                Quota = (long)quote["quota"];
-                Available = (long)quote["available"];
+                var quota = await SkyDrive.GetQuotaAsync();
+                Quota = (long)quota["quota"];
+                Available = (long)quota["available"];
             }
             catch (System.Exception e)
             {
@@ -297,11 +297,11 @@ namespace CarTracking.ViewModel
         private void InitGpsFileFormats()
         {
             GpsFileFormats = new ObservableCollection<FileFormat>();
-            foreach (FileFormat mode in FileFormat.GetValues(typeof(FileFormat)))
+            foreach (FileFormat format in FileFormat.GetValues(typeof(FileFormat)))
             {
                 // Xml and Db are left out of the GPS export choices.
-                if (mode != FileFormat.Xml && mode != FileFormat.Db)
-                    GpsFileFormats.Add(mode);
+                if (format != FileFormat.Xml && format != FileFormat.Db)
+                    GpsFileFormats.Add(format);
             }
         }
 

@@ -192,11 +192,11 @@ namespace CarTracking.ViewModel
 
         private MonthStats CalcMonth(DateTime from, DateTime to)
         {
-            double d = 0;
-            double ti = 0;
-            double fu = 0;
-            double fp = 0;
-            double pr = 0;
+            double distance = 0;
+            double elapsedTime = 0;
+            double fuel = 0;
+            double tripFuel = 0;
+            double price = 0;
 
             var results = db.GetStatsAsync(from, to);
             var stats = results.ToList();
@@ -206,27 +206,27 @@ namespace CarTracking.ViewModel
             {
                 // Distances are summed in metric units and converted once to the unit chosen in
                 // Settings.
-                d = lengthConverter.ConvertFromMetric(
+                distance = lengthConverter.ConvertFromMetric(
                     stats.Sum(s => s.Distance), Settings.Unit);
-                ti = stats.Sum(s => s.ElapsedTime);
+                elapsedTime = stats.Sum(s => s.ElapsedTime);
 
                 // Fuel is worked out per trip because each trip carries its own consumption and
                 // fuel price. For example, trips using 3 and 2 at prices 1.5 and 2 give fuel 5 and
                 // cost 4.5 + 4 = 8.5.
                 for (int i = 0; i < stats.Count; i++)
                 {
-                    fp = carConsumption.Calculate(stats[i].Distance, stats[i].CarConsumption, Settings.Unit);
-                    fu += fp;
-                    pr += fp * fuelPriceConverter.ConvertFromMetric(stats[i].FuelPrice, Settings.Unit);
+                    tripFuel = carConsumption.Calculate(stats[i].Distance, stats[i].CarConsumption, Settings.Unit);
+                    fuel += tripFuel;
+                    price += tripFuel * fuelPriceConverter.ConvertFromMetric(stats[i].FuelPrice, Settings.Unit);
                 }
             }
 
-            return new MonthStats(d, ti, fu, pr, from);
+            return new MonthStats(distance, elapsedTime, fuel, price, from);
         }
 
-        private YearStats CalcYearAsync()
+        private YearStats CalcYear()
         {
-            double d = 0;
+            double distance = 0;
             double fuel = 0;
             double price = 0;
             double elapsedTime = 0;
@@ -243,14 +243,14 @@ namespace CarTracking.ViewModel
 
             for (int i = 0; i < monthsCount; i++)
             {
-                var results = CalcMonth(fromDate, toDate);
+                var month = CalcMonth(fromDate, toDate);
 
-                d += results.Distance;
-                fuel += results.Fuel;
-                price += results.Price;
-                elapsedTime += results.ElapsedSeconds;
+                distance += month.Distance;
+                fuel += month.Fuel;
+                price += month.Price;
+                elapsedTime += month.ElapsedSeconds;
 
-                months.Add(results);
+                months.Add(month);
 
                 fromDate = fromDate.AddMonths(1);
                 toDate = fromDate.AddMonths(1).AddSeconds(-1);
@@ -260,10 +260,10 @@ namespace CarTracking.ViewModel
             // 150 in a year of 600 gets 25.
             for (int i = 0; i < months.Count; i++)
             {
-                months[i].DistancePerc = CalcDistancePerc(months[i].Distance, d);
+                months[i].DistancePerc = CalcDistancePerc(months[i].Distance, distance);
             }
 
-            return new YearStats(d, elapsedTime, fuel, price, months);
+            return new YearStats(distance, elapsedTime, fuel, price, months);
         }
 
         private void CheckSelectedIndex()
@@ -277,7 +277,7 @@ namespace CarTracking.ViewModel
             RaisePropertyChanged(() => SelectedIndex);
         }
         
-        private void Data()
+        private void ToggleDistance()
         {
             IsDistance = !IsDistance;
         }
@@ -305,10 +305,10 @@ namespace CarTracking.ViewModel
             NextYearCommand = new RelayCommand(NextYear, () => NextYearCanExecute);
 
             // DistanceCommand is enabled only while IsDistance is false and ConsumptionCommand
-            // only while it is true; both run Data, so the pair acts as a two-way switch.
-            DistanceCommand = new RelayCommand(Data, () => DistanceCanExecute);
+            // only while it is true; both run ToggleDistance, so the pair acts as a two-way switch.
+            DistanceCommand = new RelayCommand(ToggleDistance, () => DistanceCanExecute);
 
-            ConsumptionCommand = new RelayCommand(Data, () => ConsumptionCanExecute);
+            ConsumptionCommand = new RelayCommand(ToggleDistance, () => ConsumptionCanExecute);
 
             RefreshCommand = new RelayCommand(
                 () => { Refresh(true); },
@@ -327,7 +327,7 @@ namespace CarTracking.ViewModel
             Date = Date.AddYears(-1);
         }
 
-        private async void Refresh(bool state = false)
+        private async void Refresh(bool force = false)
         {
             SetProgressBar(AppResources.Loading, true);
             CommandsCanExecute = false;
@@ -347,9 +347,9 @@ namespace CarTracking.ViewModel
                 Log.Write(e);
             }
 
-            if (!Years.ContainsKey(Date.Year) || state)
+            if (!Years.ContainsKey(Date.Year) || force)
             {
-                Year = CalcYearAsync();
+                Year = CalcYear();
                 Years[Date.Year] = Year;
             }
             else

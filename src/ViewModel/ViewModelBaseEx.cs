@@ -176,7 +176,7 @@ namespace CarTracking.ViewModel
         protected void DialogMessage(String caption, String content)
         {
             // The callback ignores the result because only an OK button is offered.
-            DialogMessage dialog = new DialogMessage(content, (action) => { });
+            DialogMessage dialog = new DialogMessage(content, (result) => { });
             MessageBox(dialog, caption, MessageBoxButton.OK);
         }
 

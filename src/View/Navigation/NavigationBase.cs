@@ -23,15 +23,15 @@ namespace CarTracking.View.Navigation
         private TextBox to;
 
         /// <summary>
-        /// Keeps the box in the field named to and hooks its focus, text and Enter handlers.
-        /// ToLoaded does the same with the field named from, so both boxes behave alike.
+        /// Keeps the box in the field named from and hooks its focus, text and Enter handlers.
+        /// ToLoaded does the same with the field named to, so both boxes behave alike.
         /// </summary>
-        protected void FromLoaded(TextBox to)
+        protected void FromLoaded(TextBox from)
         {
-            this.to = to;
-            this.to.GotFocus += TextBoxGotFocus;
-            this.to.TextChanged += TextBoxChanged;
-            this.to.KeyDown += TextBoxKeyDown;
+            this.from = from;
+            this.from.GotFocus += TextBoxGotFocus;
+            this.from.TextChanged += TextBoxChanged;
+            this.from.KeyDown += TextBoxKeyDown;
         }
 
         /// <summary>
@@ -98,12 +98,12 @@ namespace CarTracking.View.Navigation
             }
         }
 
-        protected void ToLoaded(TextBox from)
+        protected void ToLoaded(TextBox to)
         {
-            this.from = from;
-            this.from.GotFocus += TextBoxGotFocus;
-            this.from.TextChanged += TextBoxChanged;
-            this.from.KeyDown += TextBoxKeyDown;
+            this.to = to;
+            this.to.GotFocus += TextBoxGotFocus;
+            this.to.TextChanged += TextBoxChanged;
+            this.to.KeyDown += TextBoxKeyDown;
         }
         
         protected override void UnregisterMessenger()

@@ -227,13 +227,13 @@ namespace CarTracking.ViewModel.Car
       // being added.
       this.CommandsCanExecute = false;
       this.cts = new CancellationTokenSource();
-      var progress = new Progress<LiveOperationProgress>(progress2 =>
+      var progressIndicator = new Progress<LiveOperationProgress>(progress =>
       {
       });
 
       try
       {
-        var stream = await this.SkyDrive.DownloadFileAsync(file.Id, this.cts.Token, progress);
+        var stream = await this.SkyDrive.DownloadFileAsync(file.Id, this.cts.Token, progressIndicator);
 
         // A null stream adds nothing and ends like a success.
         if (stream != null)

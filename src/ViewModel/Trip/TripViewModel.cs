@@ -1093,7 +1093,7 @@ namespace CarTracking.ViewModel.Trip
             cts = new CancellationTokenSource();
 
             var progress = new Progress<LiveOperationProgress>(
-                (progress2 => { }));
+                (p => { }));
 
             // Only the extension "gpx" selects the GPX reader; every other extension is parsed as
             // KML.
@@ -1287,10 +1287,10 @@ namespace CarTracking.ViewModel.Trip
 
                 // Appends trip waypoints that are not yet in the view collection; the loop above
                 // has already made every trip waypoint visible, these included.
-                IList<Waypoint> pins = trip.Waypoints.Except(Waypoints).ToList();
-                for (int i = 0; i < pins.Count; i++)
+                IList<Waypoint> missingWaypoints = trip.Waypoints.Except(Waypoints).ToList();
+                for (int i = 0; i < missingWaypoints.Count; i++)
                 {
-                    Waypoints.Add(pins[i]);
+                    Waypoints.Add(missingWaypoints[i]);
                 }
 
                 IsWaypoints = true;
@@ -2214,7 +2214,7 @@ namespace CarTracking.ViewModel.Trip
             cts = new CancellationTokenSource();
 
             var progress = new Progress<LiveOperationProgress>(
-                (progress2 => { }));
+                (p => { }));
 
             GpsWriter gpsWriter = null;
 
