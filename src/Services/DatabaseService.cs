@@ -115,9 +115,9 @@ namespace CarTracking.Services
         }
 
         /// <summary>
-        /// Runs synchronously despite its name, and throws if two pins share a title.
+        /// Throws if two pins share a title.
         /// </summary>
-        public Pin GetPinAsync(string title)
+        public Pin GetPin(string title)
         {
             var t = Pins.SingleOrDefault(p => p.Title == title);
 
@@ -278,7 +278,7 @@ namespace CarTracking.Services
             return trips.Count() > 0;
         }
 
-        public bool IsPinUsing(int pinId)
+        public bool IsPinUsed(int pinId)
         {
             var waypoints = Waypoints.Where(w => w.Pin.Id == pinId).ToList();
             return waypoints.Count() > 0;

@@ -10,7 +10,7 @@ namespace CarTracking.Services
 {
     public interface INavigationService
     {
-        event NavigatingCancelEventHandler navigating;
+        event NavigatingCancelEventHandler Navigating;
 
         void GoBack();
 

@@ -23,7 +23,7 @@ namespace CarTracking.Services
     {
         private PhoneApplicationFrame mainFrame;
 
-        public event NavigatingCancelEventHandler navigating;
+        public event NavigatingCancelEventHandler Navigating;
 
         private bool EnsureMainFrame()
         {
@@ -35,12 +35,12 @@ namespace CarTracking.Services
             mainFrame = Application.Current.RootVisual as PhoneApplicationFrame;
             if (mainFrame != null)
             {
-                // Hooked once, when the frame is first cached; later subscribers to navigating
+                // Hooked once, when the frame is first cached; later subscribers to Navigating
                 // still get events because the lambda reads the event field when it is raised.
                 mainFrame.Navigating += (s, e) =>
                 {
-                    if (navigating != null)
-                        navigating(s, e);
+                    if (Navigating != null)
+                        Navigating(s, e);
                 };
                 return true;
             }

@@ -50,8 +50,8 @@ namespace CarTracking.Tests
                 var db = new DatabaseService();
                 Assert.True(db.IsCarUsed(used));
                 Assert.False(db.IsCarUsed(free));
-                Assert.True(db.IsPinUsing(pin));
-                Assert.False(db.IsPinUsing(db.FinishPin.Id));
+                Assert.True(db.IsPinUsed(pin));
+                Assert.False(db.IsPinUsed(db.FinishPin.Id));
             }
         }
 

@@ -73,8 +73,8 @@ namespace CarTracking.ViewModel.Pin
 
 		private void Delete( CarTracking.Model.Pin pin )
 		{
-            // A pin that IsPinUsing reports as in use is kept, and the dialog explains why.
-            if( db.IsPinUsing( pin.Id ) )
+            // A pin that IsPinUsed reports as in use is kept, and the dialog explains why.
+            if( db.IsPinUsed( pin.Id ) )
             {
                 DialogMessage( pin.Title, AppResources.PinIsUsed );
                 return;

@@ -634,7 +634,7 @@ namespace CarTracking.ViewModel.Trip
                         // A title with a stored pin takes that pin; a title without one keeps the
                         // pin object read from the file and asks for a pin reload. In both cases
                         // the waypoint joins trip.Pins, which must already be loaded.
-                        Model.Pin pin = db.GetPinAsync(waypoint.Pin.Title);
+                        Model.Pin pin = db.GetPin(waypoint.Pin.Title);
 
                         if (pin != null)
                         {
