@@ -62,8 +62,7 @@ namespace CarTracking.Services
         /// </summary>
         public Car GetCar(string name)
         {
-            var t = Cars.SingleOrDefault(c => c.Name == name);
-            return t;
+            return Cars.SingleOrDefault(c => c.Name == name);
         }
 
         public Task<IList<Car>> GetCarsAsync()
@@ -119,9 +118,7 @@ namespace CarTracking.Services
         /// </summary>
         public Pin GetPin(string title)
         {
-            var t = Pins.SingleOrDefault(p => p.Title == title);
-
-            return t;
+            return Pins.SingleOrDefault(p => p.Title == title);
         }
 
         public Task<IList<Pin>> GetPinsAsync()
@@ -154,7 +151,7 @@ namespace CarTracking.Services
             // bounds converted to UTC. Each trip yields its span inside the range, so distance
             // readings of 12.5 and 40.0 give 27.5. Fuel price and consumption come from the
             // group's first waypoint, and every waypoint in the group belongs to the same trip.
-            var waypoints = Waypoints
+            return Waypoints
                 .Where(w => w.AbsoluteTime.Date >= dtFrom.ToUniversalTime()
                             && w.AbsoluteTime.Date <= dtTo.ToUniversalTime())
                 .GroupBy(w => w.tripId)
@@ -165,7 +162,6 @@ namespace CarTracking.Services
                 FuelPrice = t.Select(d=>d.Trip.FuelPrice).First(),
                 CarConsumption = t.Select(d=>d.Trip.Car.Consumption).First(),
             });
-            return waypoints;
         }
 
         public IQueryable<CurrentStats> GetTodayStatsAsync()

@@ -187,9 +187,8 @@ namespace CarTracking.ViewModel
                 // which gives 0 when both values are 0. The calculation uses long arithmetic, so
                 // Quota 3 and Available 1 give 100*2/3 = 66.
                 var quota = Quota == 0 ? 1 : Quota;
-                var perc = 100 * (Quota - Available) / quota;
 
-                return perc;
+                return 100 * (Quota - Available) / quota;
             }
         }
 

@@ -44,7 +44,7 @@ namespace CarTracking.Model.Xml
             // Decimal places differ by field: fuel price uses F2, distance F1 and speeds F0, so an
             // average of 13.6 in the chosen unit is written as "14".
             writer.WriteElementString("fuelPrice", WriteDouble(fuelPriceConverter.ConvertFromMetric(trip.FuelPrice, unit), "F2"));
-            writer.WriteElementString("elapsedTime", TimeHelper.Format(trip.ElapsedSeconds).ToString());
+            writer.WriteElementString("elapsedTime", TimeHelper.Format(trip.ElapsedSeconds));
             writer.WriteElementString("distance", WriteDouble(lengthConverter.ConvertFromMetric(trip.Distance, unit), "F1"));
             writer.WriteElementString("maxSpeed", WriteDouble(speedConverter.ConvertFromMetric(trip.MaxSpeed, unit), "F0"));
             writer.WriteElementString("avgSpeed", WriteDouble(speedConverter.ConvertFromMetric(trip.AvgSpeed, unit), "F0"));

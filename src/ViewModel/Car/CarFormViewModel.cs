@@ -121,7 +121,7 @@ namespace CarTracking.ViewModel.Car
             Car = new Model.Car();
             // Subscribing lets edits to the car's own properties, such as Name, update
             // SaveCommand.
-            Car.PropertyChanged += new PropertyChangedEventHandler(CarPropertyChanged);
+            Car.PropertyChanged += CarPropertyChanged;
         }
 
         protected void InitCommands()

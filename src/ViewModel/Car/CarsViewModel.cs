@@ -220,8 +220,6 @@ namespace CarTracking.ViewModel.Car
     }
     private async void Download(Model.SkyDrive.File file)
     {
-      string text = null;
-
       this.SetProgressBar(AppResources.Downloading, true);
       // Commands stay disabled for the whole download, so no edit or delete runs while cars are
       // being added.
@@ -242,10 +240,8 @@ namespace CarTracking.ViewModel.Car
 
           using (var reader = new System.IO.StreamReader(stream))
           {
-            text = reader.ReadToEnd();
-
             // Add only that loaded car model which does not exist yet.
-            this.AddLoadedCar(this.carReader.Read(text));
+            this.AddLoadedCar(this.carReader.Read(reader.ReadToEnd()));
           }
         }
       }
@@ -374,7 +370,7 @@ namespace CarTracking.ViewModel.Car
       {
         // The folder view asks through this callback what was requested; only a pending request
         // from Download() is answered.
-        if (this.fileFormat.HasValue && this.procedure.HasValue && this.fileFormat.HasValue)
+        if (this.fileFormat.HasValue && this.procedure.HasValue)
         {
           m.Callback.Invoke(this.GetType(), this.procedure, this.fileFormat);
           this.procedure = null;

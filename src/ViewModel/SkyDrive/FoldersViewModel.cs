@@ -127,7 +127,7 @@ namespace CarTracking.ViewModel.SkyDrive
         {
             get
             {
-                // Files can be tapped only when the request is Open; for any other procedure the
+                // Files can be tapped only when the request is Load; for any other procedure the
                 // list shows files but only a folder can be chosen.
                 return this.procedure == Procedure.Load;
             }

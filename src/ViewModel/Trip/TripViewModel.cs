@@ -893,7 +893,7 @@ namespace CarTracking.ViewModel.Trip
             IsPins = false;
         }
 
-        private new void ClearSelectedPoint()
+        private void ClearSelectedPoint()
         {
             // Undoes the highlight from WaypointTap by inverting the fill again.
             if (selectedPoint != null)
@@ -1878,7 +1878,7 @@ namespace CarTracking.ViewModel.Trip
         /// Requires iconicTile to exist, which SetTile creates; the title is kept and only the trip
         /// and car lines are blanked.
         /// </summary>
-        private new void ResetTile()
+        private void ResetTile()
         {
             iconicTile.WideContent1 = "";
             iconicTile.WideContent2 = "";
